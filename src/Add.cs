@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using evdelix.Properties;
-using irrklang;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -186,7 +185,7 @@ namespace evdelix {
         /// The list is walked backwards so that RemoveAt does not shift the items still to be
         /// checked.
         /// </summary>
-        private static string[] verifyFilesBySize(string[] files) {
+        internal static string[] verifyFilesBySize(string[] files) {
             var myfileList = new System.Collections.Generic.List<string>(files);
             for (int i = myfileList.Count - 1; i >= 0; i--) {
                 var song = new FileInfo(myfileList[i]);
@@ -201,7 +200,7 @@ namespace evdelix {
         /// SONGS index, and the number shown is 1-based. The duration keeps only hours, minutes and
         /// seconds.
         /// </summary>
-        private static void addRowsToPlaylist(ref bool withAutoPlay, ref bool letClearSelection) {
+        internal static void addRowsToPlaylist(ref bool withAutoPlay, ref bool letClearSelection) {
             for (int i = befAddRowsCount; i < upperBound; i++) {
                 TimeSpan time = TimeSpan.FromMilliseconds(Playlist.SONGS[i].ms);
                 Playlist.playList.Rows.Add(i, "", (i + 1).ToString() + ".", Playlist.SONGS[i].title,
@@ -217,7 +216,7 @@ namespace evdelix {
         /// Caps upperBound at the playlist maximum, showing the limit warning if the cap applies.
         /// The status text is cleared while the warning is up, then set back to "Wait ...".
         /// </summary>
-        private static int verifyRowsCount() {
+        internal static int verifyRowsCount() {
             if (upperBound > Playlist.maxSongsInPlaylist) {
                 MainWindow.MW.Invoke(new Action(() => {
                     MainWindow.MW.statusBarLabel.Text = string.Empty;
@@ -238,7 +237,7 @@ namespace evdelix {
         /// taken, so files beyond the cap are ignored. New indices go into the shuffle list only
         /// when settings[0] is on and the list already has entries.
         /// </summary>
-        private static void updateSongsAndShuffleLists(ref string[] files, ref int upperBound) {
+        internal static void updateSongsAndShuffleLists(ref string[] files, ref int upperBound) {
             int l = 0;
             for (int i = Playlist.playList.Rows.Count; i < upperBound; i++) {
                 Playlist.SONGS.Add(new Song(files[l++]));
@@ -251,7 +250,7 @@ namespace evdelix {
         /// The playlist is narrowed for the scroll bar only when the row count goes past what fits.
         /// Otherwise it is set back to the full width on the UI thread.
         /// </summary>
-        private static void visiblePlScrollBarSettings(ref string activeBgWkr, ref int upperBound) {
+        internal static void visiblePlScrollBarSettings(ref string activeBgWkr, ref int upperBound) {
             if (upperBound > Playlist.maxRowsVisible) {
                 if (activeBgWkr == "main") {
                     MainBgWorker.mainBgWorker.ReportProgress(2, "playlist");

@@ -36,20 +36,20 @@ namespace evdelix
         public static readonly int maxPlayListHeight = 380;
         //////////////////////////////////////// PROPERTIES
         public static Playlist playList = null;
-        public static DataGridViewTextBoxColumn index = null;
-        public static DataGridViewTextBoxColumn leftMargin = null;
-        public static DataGridViewTextBoxColumn no = null;
-        public static DataGridViewTextBoxColumn song = null;
-        public static DataGridViewTextBoxColumn length = null;
-        public static DataGridViewTextBoxColumn rightMargin = null;
-        public static DataGridViewCellStyle dataGridViewCellStyle177 = null;
-        public static DataGridViewCellStyle dataGridViewCellStyle182 = null;
-        public static DataGridViewCellStyle dataGridViewCellStyle183 = null;
-        public static DataGridViewCellStyle dataGridViewCellStyle184 = null;
-        public static DataGridViewCellStyle dataGridViewCellStyle178 = null;
-        public static DataGridViewCellStyle dataGridViewCellStyle179 = null;
-        public static DataGridViewCellStyle dataGridViewCellStyle180 = null;
-        public static DataGridViewCellStyle dataGridViewCellStyle181 = null;
+        public static DataGridViewTextBoxColumn index = new DataGridViewTextBoxColumn();
+        public static DataGridViewTextBoxColumn leftMargin = new DataGridViewTextBoxColumn();
+        public static DataGridViewTextBoxColumn no = new DataGridViewTextBoxColumn();
+        public static DataGridViewTextBoxColumn song = new DataGridViewTextBoxColumn();
+        public static DataGridViewTextBoxColumn length = new DataGridViewTextBoxColumn();
+        public static DataGridViewTextBoxColumn rightMargin = new DataGridViewTextBoxColumn();
+        public static DataGridViewCellStyle dataGridViewCellStyle177 = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle dataGridViewCellStyle182 = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle dataGridViewCellStyle183 = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle dataGridViewCellStyle184 = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle dataGridViewCellStyle178 = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle dataGridViewCellStyle179 = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle dataGridViewCellStyle180 = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle dataGridViewCellStyle181 = new DataGridViewCellStyle();
         public static BackgroundWorker playlistBgWkr = new BackgroundWorker { WorkerReportsProgress = true };
         static object[] args = null;
         static List<DataGridViewRow> temp_rows = new List<DataGridViewRow>();
@@ -344,7 +344,7 @@ rightMargin});
         public static string getPlInfoText(int numOfSongs)
         {
             string trackStr = string.Empty;
-            long totalMs = 0;
+            double totalMs = 0;
             if (numOfSongs != 0)
             {
                 if (numOfSongs > 1)

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace evdelix.Tests
+{
+    /// <summary>
+    /// Runs the program through Program.Main in an AppDomain of its own, so that each test starts
+    /// with fresh static state, in a working directory of its own. The lambdas handed to Ui and
+    /// WaitFor run in that domain, so they take no captured variables.
+    /// </summary>
+    public class App : MarshalByRefObject
+    {
+        private Thread ui;
+
+        public static string NewDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "evdelix-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>
+        /// Writes a WAV file of the given length and tags it through TagLib.
+        /// </summary>
+        public static string Wav(string dir, string name, string artist, string title, int seconds)
+        {
+            string path = Path.Combine(dir, name);
+            int bytes = 8000 * seconds;
+            using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write("RIFF".ToCharArray()); w.Write(36 + bytes); w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+                w.Write("data".ToCharArray()); w.Write(bytes); w.Write(new byte[bytes]);
+            }
+            using (TagLib.File file = TagLib.File.Create(path))
+            {
+                file.Tag.Performers = new[] { artist };
+                file.Tag.Title = title;
+                file.Save();
+            }
+            return path;
+        }
+
+        public static App Start(string dir)
+        {
+            AppDomain domain = AppDomain.CreateDomain(dir, null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+            App app = (App)domain.CreateInstanceAndUnwrap(typeof(App).Assembly.FullName, typeof(App).FullName);
+            app.Run(dir);
+            return app;
+        }
+
+        public void Run(string dir)
+        {
+            Directory.SetCurrentDirectory(dir);
+            ui = new Thread(() => typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(WaitFor(() => MainWindow.MW != null && MainWindow.MW.IsHandleCreated && Ui(() => MainWindow.MW.Visible)), "the main window did not open");
+            Assert.True(WaitFor(() => Ui(() => MainBgWorker.arg == "loadingPlaylist" && !MainBgWorker.mainBgWorker.IsBusy)), "the playlist did not load");
+        }
+
+        public T Ui<T>(Func<T> func)
+        {
+            return (T)MainWindow.MW.Invoke(func);
+        }
+
+        public void Ui(Action action)
+        {
+            MainWindow.MW.Invoke(action);
+        }
+
+        public bool WaitFor(Func<bool> condition, int milliseconds = 10000)
+        {
+            for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < end; Thread.Sleep(20))
+            {
+                if (condition()) return true;
+            }
+            return condition();
+        }
+
+        public bool Ended(int milliseconds = 10000)
+        {
+            return ui.Join(milliseconds);
+        }
+
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+    }
+}
