@@ -150,6 +150,8 @@ namespace evdelix
             scrollBar.Controls.Add(scrollButton);
             backPlayListPanel.Controls.Add(scrollBar);
             backPlayListPanel.Controls.Add(Playlist.playList);
+            Playlist.playList.RowStateChanged += playList_RowStateChanged;
+            Playlist.playList.RowsAdded += playList_RowsAdded;
             Controls.Add(backPlayListPanel);
             plInfo.AutoSize = true;
             plInfo.Location = new Point(0, backPlayListPanel.Bottom + 5);
@@ -306,6 +308,13 @@ namespace evdelix
                 tabKeyOn(true);
                 return true;
             }
+            // Mono's DataGridView takes Enter for itself before its KeyDown, so the playlist's
+            // handler is handed it here.
+            if (keyData == Keys.Return)
+            {
+                Playlist.playList_KeyDown(Playlist.playList, new KeyEventArgs(keyData));
+                return true;
+            }
             return base.ProcessCmdKey(ref msg, keyData);
         }
 
@@ -332,6 +341,26 @@ namespace evdelix
                 e.SuppressKeyPress = true;
                 if (!Volume.volumeBgWorker.IsBusy) Volume.volumeBgWorker.RunWorkerAsync(new object[] { "movingWithKeysOrScroll", e });
             }
+        }
+
+        /// <summary>
+        /// Mono's DataGridView hands a row's whole state as StateChanged, so the playlist's own
+        /// handler never sees a change of selection alone; this hands it each one.
+        /// </summary>
+        private static void playList_RowStateChanged(object sender, DataGridViewRowStateChangedEventArgs e)
+        {
+            if (e.StateChanged != DataGridViewElementStates.Selected && e.Row.Selected != Playlist.mySelectedRows.Contains(e.Row.Index))
+                Playlist.playList_RowStateChanged(sender, new DataGridViewRowStateChangedEventArgs(e.Row, DataGridViewElementStates.Selected));
+        }
+
+        /// <summary>
+        /// Mono's DataGridView gives every added row the row template's one style; each row gets
+        /// a copy of its own, so that the colour of the playing row stays on that row.
+        /// </summary>
+        private static void playList_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
+        {
+            for (int i = e.RowIndex; i < e.RowIndex + e.RowCount; i++)
+                Playlist.playList.Rows[i].DefaultCellStyle = new DataGridViewCellStyle(Playlist.playList.Rows[i].DefaultCellStyle);
         }
 
         private void MainWindow_KeyUp(object sender, KeyEventArgs e)

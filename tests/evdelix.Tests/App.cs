@@ -47,6 +47,19 @@ namespace evdelix.Tests
             return path;
         }
 
+        /// <summary>
+        /// Starts the program in a new folder on a saved playlist of songs "Artist{i} - Title{i}"
+        /// of the given lengths in seconds.
+        /// </summary>
+        public static App StartWith(params int[] seconds)
+        {
+            string dir = NewDir();
+            string[] paths = new string[seconds.Length];
+            for (int i = 0; i < seconds.Length; i++) paths[i] = Wav(dir, "song" + i + ".wav", "Artist" + i, "Title" + i, seconds[i]);
+            File.WriteAllLines(Path.Combine(dir, "playlist.txt"), paths);
+            return Start(dir);
+        }
+
         public static App Start(string dir)
         {
             AppDomain domain = AppDomain.CreateDomain(dir, null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
@@ -61,8 +74,8 @@ namespace evdelix.Tests
             ui = new Thread(() => typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
-            Assert.True(WaitFor(() => MainWindow.MW != null && MainWindow.MW.IsHandleCreated && Ui(() => MainWindow.MW.Visible)), "the main window did not open");
-            Assert.True(WaitFor(() => Ui(() => MainBgWorker.arg == "loadingPlaylist" && !MainBgWorker.mainBgWorker.IsBusy)), "the playlist did not load");
+            Assert.True(WaitFor(() => MainWindow.MW.Visible), "the main window did not open");
+            Assert.True(WaitFor(() => MainBgWorker.arg == "loadingPlaylist" && !MainBgWorker.mainBgWorker.IsBusy), "the playlist did not load");
         }
 
         public T Ui<T>(Func<T> func)
@@ -75,13 +88,16 @@ namespace evdelix.Tests
             MainWindow.MW.Invoke(action);
         }
 
+        /// <summary>
+        /// Polls the condition on the UI thread until it holds or the time is up.
+        /// </summary>
         public bool WaitFor(Func<bool> condition, int milliseconds = 10000)
         {
             for (DateTime end = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < end; Thread.Sleep(20))
             {
-                if (condition()) return true;
+                if (MainWindow.MW != null && MainWindow.MW.IsHandleCreated && Ui(condition)) return true;
             }
-            return condition();
+            return false;
         }
 
         public bool Ended(int milliseconds = 10000)
