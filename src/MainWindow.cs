@@ -269,13 +269,14 @@ namespace evdelix
         }
 
         /// <summary>
-        /// Program.tabKeyOn is true only after the Tab key, which gives the keyboard to the
-        /// playlist.
+        /// true, from the Tab key, gives the keyboard to the playlist; false, after an add, gives
+        /// it back to the window.
         /// </summary>
         public void tabKeyOn(bool on)
         {
             Program.tabKeyOn = on;
             if (on) Playlist.focusOnPlayList();
+            else Focus();
         }
 
         /// <summary>

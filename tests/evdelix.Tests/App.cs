@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -17,6 +19,8 @@ namespace evdelix.Tests
     public class App : MarshalByRefObject
     {
         private Thread ui;
+
+        public string Dir { get; private set; }
 
         public static string NewDir()
         {
@@ -70,6 +74,7 @@ namespace evdelix.Tests
 
         public void Run(string dir)
         {
+            Dir = dir;
             Directory.SetCurrentDirectory(dir);
             ui = new Thread(() => typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
             ui.SetApartmentState(ApartmentState.STA);
@@ -86,6 +91,22 @@ namespace evdelix.Tests
         public void Ui(Action action)
         {
             MainWindow.MW.Invoke(action);
+        }
+
+        public TResult Ui<T, TResult>(Func<T, TResult> func, T arg)
+        {
+            return (TResult)MainWindow.MW.Invoke(func, arg);
+        }
+
+        /// <summary>
+        /// Answers the modal dialog that opens next as a user does: types the text and Enter.
+        /// </summary>
+        public void Answer(string text)
+        {
+            Assert.True(WaitFor(() => Application.OpenForms.Cast<Form>().Any(form => form.Modal && form.Visible)), "no dialog opened");
+            Thread.Sleep(500);
+            if (text != "") Process.Start("xdotool", "type --delay 20 \"" + text + "\"").WaitForExit();
+            Process.Start("xdotool", "key Return").WaitForExit();
         }
 
         /// <summary>
