@@ -237,7 +237,6 @@ namespace evdelix
             volumeBar.MouseDown += Volume.volumeBar_MouseDown;
             volumeBar.MouseMove += Volume.volumeBar_MouseMove;
             volumeBar.MouseUp += Volume.volumeBar_MouseUp;
-            volumeBar.MouseWheel += volumeBar_MouseWheel;
             scrollButton.MouseDown += PlScroll.scrollFront_MouseDown;
             scrollButton.MouseMove += PlScroll.scrollFront_MouseMove;
             scrollButton.MouseUp += PlScroll.scrollFront_MouseUp;
@@ -247,6 +246,7 @@ namespace evdelix
             MouseDown += Playlist.playlist_Leave;
             positionVolumePanel.MouseDown += Playlist.playlist_Leave;
             backPlayListPanel.MouseDown += Playlist.playlist_Leave;
+            MouseWheel += MainWindow_MouseWheel;
             KeyDown += PlayerControlButton.PlayerControlButton_KeyDown;
             KeyUp += PlayerControlButton.PlayerControlButton_KeyUp;
             KeyDown += MainWindow_KeyDown;
@@ -369,9 +369,10 @@ namespace evdelix
             if (e.KeyData == Keys.Left || e.KeyData == Keys.Right) lrArrowPressed = false;
         }
 
-        private void volumeBar_MouseWheel(object sender, MouseEventArgs e)
+        private void MainWindow_MouseWheel(object sender, MouseEventArgs e)
         {
-            if (!UI_Blocked && !Volume.volumeBgWorker.IsBusy)
+            // The wheel comes to the window; over the volume bar it steps the volume.
+            if (!UI_Blocked && !Volume.volumeBgWorker.IsBusy && volumePanel.ClientRectangle.Contains(volumePanel.PointToClient(Cursor.Position)))
                 Volume.volumeBgWorker.RunWorkerAsync(new object[] { "movingWithKeysOrScroll", new KeyEventArgs(e.Delta > 0 ? Keys.Up : Keys.Down) });
         }
 

@@ -105,8 +105,26 @@ namespace evdelix.Tests
         {
             Assert.True(WaitFor(() => Application.OpenForms.Cast<Form>().Any(form => form.Modal && form.Visible)), "no dialog opened");
             Thread.Sleep(500);
-            if (text != "") Process.Start("xdotool", "type --delay 20 \"" + text + "\"").WaitForExit();
-            Process.Start("xdotool", "key Return").WaitForExit();
+            if (text != "") Xdo("type --delay 20 \"" + text + "\"");
+            Xdo("key Return");
+        }
+
+        /// <summary>
+        /// Drives the display as a user does, through xdotool.
+        /// </summary>
+        public static void Xdo(string args)
+        {
+            Process.Start("xdotool", args).WaitForExit();
+        }
+
+        /// <summary>
+        /// Presses the left button at a point of a control of the main window, holds it a moment,
+        /// and releases it.
+        /// </summary>
+        public void Click(Func<System.Drawing.Point> pointOnScreen)
+        {
+            System.Drawing.Point point = Ui(pointOnScreen);
+            Xdo("mousemove " + point.X + " " + point.Y + " mousedown 1 sleep 0.3 mouseup 1");
         }
 
         /// <summary>

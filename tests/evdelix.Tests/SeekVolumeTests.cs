@@ -1,0 +1,43 @@
+using System.Drawing;
+using Xunit;
+
+namespace evdelix.Tests
+{
+    public class SeekVolumeTests
+    {
+        [Fact]
+        public void ClickOnTheTrackBarMovesThePlayPosition()
+        {
+            App app = App.StartWith(60);
+            app.Ui(() => PlayPause.playPauseRelease());
+            Assert.True(app.WaitFor(() => Player.track != null && TrackBar.command == "run"));
+            // The click centres the button at x = 100, so its left edge goes to 100 - width / 2.
+            app.Click(() => MainWindow.MW.slider.PointToScreen(new Point(100, 5)));
+
+            Assert.True(app.WaitFor(() => TrackBar.command == "run" && !TrackBar.onClickWorker.IsBusy));
+            long[] got = app.Ui(() => new long[] { Player.track.PlayPosition,
+                (100 - MainWindow.MW.sliderButton.Width / 2) * Player.currentSongLength / (MainWindow.MW.slider.Width - MainWindow.MW.sliderButton.Width) });
+            Assert.InRange(got[0], got[1], got[1] + 1500);
+            Assert.True(app.WaitFor(() => Player.track.PlayPosition > 2000 + (100 - MainWindow.MW.sliderButton.Width / 2) * Player.currentSongLength / (MainWindow.MW.slider.Width - MainWindow.MW.sliderButton.Width)));
+        }
+
+        [Fact]
+        public void ClickOnTheVolumeBarSetsTheLevelOfTheEngineAndMuteBringsItBack()
+        {
+            App app = App.StartWith(1);
+            Assert.Equal("100 1", app.Ui(() => MainWindow.MW.volumeValue.Text + " " + Player.soundInterface.SoundVolume));
+            // A click 30 px down the bar centres the 10 px button there: its top at 25, level 50.
+            app.Click(() => MainWindow.MW.volumeBar.PointToScreen(new Point(5, 30)));
+            Assert.True(app.WaitFor(() => !Volume.volumeBgWorker.IsBusy && MainWindow.MW.volumeValue.Text == "50"));
+            Assert.Equal(0.5f, app.Ui(() => Player.soundInterface.SoundVolume));
+
+            app.Ui(() => Mute.muteRelease());
+            Assert.True(app.WaitFor(() => !Volume.volumeBgWorker.IsBusy && MainWindow.MW.volumeValue.Text == "0"));
+            Assert.Equal("0 True", app.Ui(() => Player.soundInterface.SoundVolume + " " + Program.settings[3]));
+
+            app.Ui(() => Mute.muteRelease());
+            Assert.True(app.WaitFor(() => !Volume.volumeBgWorker.IsBusy && MainWindow.MW.volumeValue.Text == "50"));
+            Assert.Equal("0.5 False", app.Ui(() => Player.soundInterface.SoundVolume + " " + Program.settings[3]));
+        }
+    }
+}
