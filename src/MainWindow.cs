@@ -152,6 +152,7 @@ namespace evdelix
             backPlayListPanel.Controls.Add(Playlist.playList);
             Playlist.playList.RowStateChanged += playList_RowStateChanged;
             Playlist.playList.RowsAdded += playList_RowsAdded;
+            Playlist.playList.MouseUp += playList_MouseUp;
             Controls.Add(backPlayListPanel);
             plInfo.AutoSize = true;
             plInfo.Location = new Point(0, backPlayListPanel.Bottom + 5);
@@ -364,16 +365,32 @@ namespace evdelix
                 Playlist.playList.Rows[i].DefaultCellStyle = new DataGridViewCellStyle(Playlist.playList.Rows[i].DefaultCellStyle);
         }
 
+        /// <summary>
+        /// Mono's DataGridView shows no column's menu on a right click, so the menu that the
+        /// playlist made on the press is shown here.
+        /// </summary>
+        private static void playList_MouseUp(object sender, MouseEventArgs e)
+        {
+            if (e.Button == MouseButtons.Right && PlMenu.plMenu != null && !PlMenu.plMenu.Visible) PlMenu.plMenu.Show(Cursor.Position);
+        }
+
         private void MainWindow_KeyUp(object sender, KeyEventArgs e)
         {
             if (e.KeyData == Keys.Left || e.KeyData == Keys.Right) lrArrowPressed = false;
         }
 
+        /// <summary>
+        /// Mono hands the wheel to the focused control: over the volume bar it steps the volume,
+        /// elsewhere it goes to the playlist's handler unless the playlist has it already.
+        /// </summary>
         private void MainWindow_MouseWheel(object sender, MouseEventArgs e)
         {
-            // The wheel comes to the window; over the volume bar it steps the volume.
-            if (!UI_Blocked && !Volume.volumeBgWorker.IsBusy && volumePanel.ClientRectangle.Contains(volumePanel.PointToClient(Cursor.Position)))
-                Volume.volumeBgWorker.RunWorkerAsync(new object[] { "movingWithKeysOrScroll", new KeyEventArgs(e.Delta > 0 ? Keys.Up : Keys.Down) });
+            if (volumePanel.ClientRectangle.Contains(volumePanel.PointToClient(Cursor.Position)))
+            {
+                if (!UI_Blocked && !Volume.volumeBgWorker.IsBusy)
+                    Volume.volumeBgWorker.RunWorkerAsync(new object[] { "movingWithKeysOrScroll", new KeyEventArgs(e.Delta > 0 ? Keys.Up : Keys.Down) });
+            }
+            else if (ActiveControl != Playlist.playList) Playlist.playList_MouseWheel(Playlist.playList, e);
         }
 
         /// <summary>

@@ -238,7 +238,8 @@ namespace evdelix
             else if(args[0] as string == "barMouseDown")
             {
                 BarMovement.barMouseDown("plscroll", args[1], args[2] as MouseEventArgs);
-                plScrollBgWorker.ReportProgress(3);
+                number = calcFirstDisplayedScrollingRowIndex(BarMovement.mutableButtonCoor);
+                plScrollBgWorker.ReportProgress(1);
             }
             else if(args[0] as string == "barMouseMove")
             {

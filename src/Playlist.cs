@@ -88,6 +88,30 @@ namespace evdelix
         public static bool plMousePressed = false;
         public static bool mouseOverPlaylist = false;
         static Stopwatch plAnimSW = new Stopwatch();
+        static readonly System.Reflection.FieldInfo monoFirstRow = typeof(DataGridView).GetField("first_row_index", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        static readonly System.Reflection.MethodInfo monoVScroll = typeof(DataGridView).GetMethod("OnVScrollBarScroll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        /// <summary>
+        /// Mono's DataGridView only stores FirstDisplayedScrollingRowIndex and shows its rows from
+        /// a first row of its own, which only its vertical scroll bar moves; there this reads and
+        /// moves that row. Elsewhere it is the base property.
+        /// </summary>
+        public new int FirstDisplayedScrollingRowIndex
+        {
+            get { return monoFirstRow == null ? base.FirstDisplayedScrollingRowIndex : (int)monoFirstRow.GetValue(this); }
+            set
+            {
+                base.FirstDisplayedScrollingRowIndex = value;
+                if (monoVScroll != null) monoVScroll.Invoke(this, new object[] { this, new ScrollEventArgs(ScrollEventType.ThumbPosition, value * RowTemplate.Height) });
+            }
+        }
+        /// <summary>
+        /// Mono's DataGridView handles a key after the KeyDown handlers even when one of them has
+        /// taken it; a taken key is left alone here, as it is elsewhere.
+        /// </summary>
+        protected override bool ProcessDataGridViewKey(KeyEventArgs e)
+        {
+            return e.Handled || base.ProcessDataGridViewKey(e);
+        }
         //////////////////////////////////////// FUNCTIONS
         public Playlist()
         {
