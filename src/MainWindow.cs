@@ -153,6 +153,8 @@ namespace evdelix
             Playlist.playList.RowStateChanged += playList_RowStateChanged;
             Playlist.playList.RowsAdded += playList_RowsAdded;
             Playlist.playList.MouseUp += playList_MouseUp;
+            // A click in the playlist gives it the keyboard, as Tab does.
+            Playlist.playList.MouseDown += (sender, e) => tabKeyOn(true);
             Controls.Add(backPlayListPanel);
             plInfo.AutoSize = true;
             plInfo.Location = new Point(0, backPlayListPanel.Bottom + 5);
@@ -200,6 +202,8 @@ namespace evdelix
             //
             TagEditWindow.TE = new TagEditWindow();
             SearchWindow.SW = new SearchWindow();
+            // PlMenu blocks the main window's input while the search window is up.
+            SearchWindow.SW.FormClosed += (sender, e) => UI_Blocked = false;
             AboutWindow.AW = new AboutWindow();
             //
             // Workers.
@@ -253,6 +257,9 @@ namespace evdelix
             KeyDown += MainWindow_KeyDown;
             KeyUp += MainWindow_KeyUp;
             systemTray.Click += systemTray_Click;
+            // Mono disables the window while a modal window is up, and gives the keyboard to no
+            // control when it closes; it goes back to the one that had it.
+            EnabledChanged += (sender, e) => { if (Enabled) BeginInvoke(new Action(() => (ActiveControl ?? this).Focus())); };
             Resize += MainWindow_Resize;
             FormClosing += MainWindow_FormClosing;
             Load += (sender, e) => MainBgWorker.mainBgWorker.RunWorkerAsync("loadingPlaylist");
@@ -270,14 +277,13 @@ namespace evdelix
         }
 
         /// <summary>
-        /// true, from the Tab key, gives the keyboard to the playlist; false, after an add, gives
-        /// it back to the window.
+        /// Program.tabKeyOn is true while the keyboard is given to the playlist, by Tab or a click
+        /// in it.
         /// </summary>
         public void tabKeyOn(bool on)
         {
             Program.tabKeyOn = on;
             if (on) Playlist.focusOnPlayList();
-            else Focus();
         }
 
         /// <summary>

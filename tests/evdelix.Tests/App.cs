@@ -103,10 +103,15 @@ namespace evdelix.Tests
         /// </summary>
         public void Answer(string text)
         {
-            Assert.True(WaitFor(() => Application.OpenForms.Cast<Form>().Any(form => form.Modal && form.Visible)), "no dialog opened");
-            Thread.Sleep(500);
+            WaitForDialog();
             if (text != "") Xdo("type --delay 20 \"" + text + "\"");
             Xdo("key Return");
+        }
+
+        public void WaitForDialog()
+        {
+            Assert.True(WaitFor(() => Application.OpenForms.Cast<Form>().Any(form => form.Modal && form.Visible)), "no dialog opened");
+            Thread.Sleep(500);
         }
 
         /// <summary>
