@@ -27,7 +27,7 @@ namespace evdelix
         public static readonly int prev_x = 10;
         public static readonly int spacing1 = 5;
         public static readonly int spacing2 = 35;
-        public static readonly int noPlaylistWinWidth = 351;
+        public static readonly int noPlaylistWinWidth = 341;
         public static readonly int withPlaylistWinWidth = 757;
 
         public SynchronizationContext syncro;
@@ -184,6 +184,7 @@ namespace evdelix
             KeyPreview = true;
             MaximizeBox = false;
             Name = "MainWindow";
+            ResizeRedraw = true;
             StartPosition = FormStartPosition.CenterScreen;
             Text = "AwesomePlayer";
             Width = Program.settings[(int)DictKeys.WinShown] ? withPlaylistWinWidth : noPlaylistWinWidth;

@@ -16,7 +16,7 @@ namespace evdelix.Tests
         public void CtrlDownMovesTheSelectedRowsOneDownAndRenumbers()
         {
             App app = App.StartWith(1, 1, 1, 1);
-            app.Ui(() => { Playlist.focusOnPlayList(0); Playlist.alterOneRowSelection("add", 1); });
+            app.Ui(() => { Playlist.focusOnPlayList(0); Playlist.playList.Rows[1].Selected = true; });
             Assert.Equal("0 1", app.Ui(() => string.Join(" ", Playlist.mySelectedRows)));
             app.Ui(() => Playlist.ctrlDown_CtrlUp_Scenario(new KeyEventArgs(Keys.Control | Keys.Down)));
 
