@@ -9,7 +9,7 @@ namespace evdelix.Tests
         [Fact]
         public void AddFilesAddsTheChosenFileAfterTheEarlierRows()
         {
-            App app = App.StartWith(1);
+            using App app = App.StartWith(1);
             string added = App.Wav(app.Dir, "added.wav", "New Artist", "New Title", 1);
             app.Ui(() => Add.addFilesRelease());
             app.Answer(added);
@@ -24,7 +24,7 @@ namespace evdelix.Tests
         [Fact]
         public void AddFolderTakesTheAudioFilesOfTheWholeTreeByExtension()
         {
-            App app = App.StartWith();
+            using App app = App.StartWith();
             string tree = Path.Combine(app.Dir, "tree");
             Directory.CreateDirectory(Path.Combine(tree, "sub"));
             App.Wav(tree, "top.wav", "Top", "Song", 1);
@@ -42,7 +42,7 @@ namespace evdelix.Tests
         [Fact]
         public void FilesOverTheSizeLimitAreLeftOut()
         {
-            App app = App.StartWith();
+            using App app = App.StartWith();
             string small = App.Wav(app.Dir, "small.wav", "Small", "Song", 1);
             string big = Path.Combine(app.Dir, "big.wav");
             using (FileStream file = File.Create(big)) file.SetLength(Add.Bytes_Limit + 1);

@@ -16,7 +16,7 @@ namespace evdelix.Tests
     /// with fresh static state, in a working directory of its own. The lambdas handed to Ui and
     /// WaitFor run in that domain, so they take no captured variables.
     /// </summary>
-    public class App : MarshalByRefObject
+    public class App : MarshalByRefObject, IDisposable
     {
         private Thread ui;
 
@@ -147,6 +147,15 @@ namespace evdelix.Tests
         public bool Ended(int milliseconds = 10000)
         {
             return ui.Join(milliseconds);
+        }
+
+        /// <summary>
+        /// Closes the window, as the user does, if the test has not ended the run.
+        /// </summary>
+        public void Dispose()
+        {
+            if (ui.IsAlive) Ui(() => MainWindow.MW.Close());
+            ui.Join(10000);
         }
 
         public override object InitializeLifetimeService()

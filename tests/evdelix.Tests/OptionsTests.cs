@@ -1,4 +1,7 @@
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace evdelix.Tests
@@ -8,7 +11,7 @@ namespace evdelix.Tests
         [Fact]
         public void ClosingWhilePlayingStopsSavesBothFilesAndEndsTheRun()
         {
-            App app = App.StartWith(30);
+            using App app = App.StartWith(30);
             app.Ui(() => PlayPause.playPauseRelease());
             Assert.True(app.WaitFor(() => Player.track != null && !MainBgWorker.mainBgWorker.IsBusy));
             File.Delete(Path.Combine(app.Dir, "playlist.txt"));
@@ -23,30 +26,58 @@ namespace evdelix.Tests
         [Fact]
         public void HideAndShowPlaylistSetTheWidthAndTheSavedFlag()
         {
-            App app = App.StartWith(1);
+            using App app = App.StartWith(1);
             app.Ui(() => TopMenu.togglePlaylist_Scenario());
-            Assert.True(app.WaitFor(() => !MainWindow.playlist_animating && !Playlist.playlistBgWkr.IsBusy));
-            Assert.Equal("False False Show playlist", app.Ui(() => (MainWindow.MW.Width == MainWindow.noPlaylistWinWidth ? "" : "wrong width ")
-                + Program.settings[6] + " " + Playlist.playList.Visible + " " + TopMenu.togglePlaylistToolStripMenuItem.Text));
+            // Mono without a window manager may leave the width a few pixels off the one set.
+            Assert.True(app.WaitFor(() => !MainWindow.playlist_animating && !Playlist.playlistBgWkr.IsBusy && MainWindow.MW.Width < MainWindow.noPlaylistWinWidth + 20));
+            Assert.Equal("False False Show playlist", app.Ui(() => Program.settings[6] + " " + Playlist.playList.Visible + " " + TopMenu.togglePlaylistToolStripMenuItem.Text));
             Assert.Equal("0000000", File.ReadAllLines(Path.Combine(app.Dir, "settings.txt"))[0]);
 
             app.Ui(() => TopMenu.togglePlaylist_Scenario());
-            Assert.True(app.WaitFor(() => !MainWindow.playlist_animating && !Playlist.playlistBgWkr.IsBusy));
-            Assert.Equal("True True True", app.Ui(() => (MainWindow.MW.Width == MainWindow.withPlaylistWinWidth ? "" : "wrong width ")
-                + Program.settings[6] + " " + Playlist.playList.Visible + " " + MainWindow.MW.plInfo.Visible));
+            Assert.True(app.WaitFor(() => !MainWindow.playlist_animating && !Playlist.playlistBgWkr.IsBusy && MainWindow.MW.Width > MainWindow.withPlaylistWinWidth - 80));
+            Assert.Equal("True True True", app.Ui(() => Program.settings[6] + " " + Playlist.playList.Visible + " " + MainWindow.MW.plInfo.Visible));
             Assert.Equal("0000001", File.ReadAllLines(Path.Combine(app.Dir, "settings.txt"))[0]);
         }
 
         [Fact]
         public void AnOptionsCheckIsSavedAndBackAfterARestart()
         {
-            App app = App.StartWith();
+            using App app = App.StartWith();
             app.Ui(() => TopMenu.pauseOnMinimize.PerformClick());
             Assert.Equal("0010001", File.ReadAllLines(Path.Combine(app.Dir, "settings.txt"))[0]);
             app.Ui(() => MainWindow.MW.Close());
             Assert.True(app.Ended());
 
-            Assert.Equal("True False", App.Start(app.Dir).Ui(() => TopMenu.pauseOnMinimize.Checked + " " + TopMenu.minimizeToSystemTrayToolStripMenuItem.Checked));
+            using App again = App.Start(app.Dir);
+            Assert.Equal("True False", again.Ui(() => TopMenu.pauseOnMinimize.Checked + " " + TopMenu.minimizeToSystemTrayToolStripMenuItem.Checked));
+        }
+
+        [Fact]
+        public void InfoWindowsOpenAndCloseWithEscape()
+        {
+            using App app = App.StartWith();
+            app.Ui(() => { MainWindow.MW.BeginInvoke(new System.Action(ShortcutKeysWindow.showWindow)); });
+            app.WaitForDialog();
+            App.Xdo("key Escape");
+            Assert.True(app.WaitFor(() => !Application.OpenForms.Cast<Form>().Any(form => form.Modal)));
+            app.Ui(() => { MainWindow.MW.BeginInvoke(new System.Action(TopMenu.aboutToolStripMenuItem.PerformClick)); });
+            app.WaitForDialog();
+            Assert.True(app.Ui(() => AboutWindow.AW.Visible));
+            App.Xdo("key Escape");
+            Assert.True(app.WaitFor(() => !AboutWindow.AW.Visible));
+        }
+
+        [Fact]
+        public void DebugKeysPrintTheirBlocks()
+        {
+            using App app = App.StartWith(1);
+            // The keys come to the window's KeyDown, as a key press raises it.
+            Assert.Equal(new[] { "WINDOW SETTINGS:", "PROGRAM SETTINGS:", "PLAYLIST SETTINGS:", "LISTS:" }, app.Ui(() => new[] { Keys.F5, Keys.F6, Keys.F7, Keys.F8 }.Select(key => {
+                StringWriter printed = new StringWriter();
+                System.Console.SetOut(printed);
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainWindow.MW, new object[] { new KeyEventArgs(key) });
+                return printed.ToString().Split('\n')[0];
+            }).ToArray()));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace evdelix.Tests
         [Fact]
         public void CtrlDownMovesTheSelectedRowsOneDownAndRenumbers()
         {
-            App app = App.StartWith(1, 1, 1, 1);
+            using App app = App.StartWith(1, 1, 1, 1);
             app.Ui(() => { Playlist.focusOnPlayList(0); Playlist.playList.Rows[1].Selected = true; });
             Assert.Equal("0 1", app.Ui(() => string.Join(" ", Playlist.mySelectedRows)));
             app.Ui(() => Playlist.ctrlDown_CtrlUp_Scenario(new KeyEventArgs(Keys.Control | Keys.Down)));
@@ -28,7 +28,7 @@ namespace evdelix.Tests
         [Fact]
         public void DeleteKeepsThePlayingSongMarkedAndItsIndexRight()
         {
-            App app = App.StartWith(30, 30, 30);
+            using App app = App.StartWith(30, 30, 30);
             app.Ui(() => { Playlist.focusOnPlayList(2); PlayPause.playPauseRelease(); });
             Assert.True(app.WaitFor(() => Player.currentlyPlaying == 2 && !MainBgWorker.mainBgWorker.IsBusy));
             app.Ui(() => { Playlist.focusOnPlayList(0); Playlist.playlistBgWkr.RunWorkerAsync(new object[] { "delete" }); });
@@ -43,7 +43,7 @@ namespace evdelix.Tests
         [Fact]
         public void MenuItemsAreDisabledByTheRules()
         {
-            App app = App.StartWith(1, 1, 1);
+            using App app = App.StartWith(1, 1, 1);
             // Display positions: 0 Move to top, 1 Move up, 2 Rename, 4 Select all, 8 Move down, 9 Move to bottom.
             Assert.Equal("0 1|8 9|0 1 8 9 4|2", app.Ui(() => {
                 Playlist.focusOnPlayList(0);
@@ -61,7 +61,7 @@ namespace evdelix.Tests
         [Fact]
         public void SortByLengthOrdersTheRowsAgainReversesAndTheSavedPlaylistFollows()
         {
-            App app = App.StartWith(1, 3, 2);
+            using App app = App.StartWith(1, 3, 2);
             app.Ui(() => TopMenu.byLengthToolStripMenuItem_Click(null, null));
             Assert.Equal("1.0 2.2 3.1", app.Ui(() => Rows()));
             app.Ui(() => TopMenu.byLengthToolStripMenuItem_Click(null, null));
@@ -70,6 +70,19 @@ namespace evdelix.Tests
             app.Ui(() => MainWindow.MW.Close());
             Assert.True(app.Ended());
             Assert.Equal(new[] { "song1.wav", "song2.wav", "song0.wav" }, File.ReadAllLines(Path.Combine(app.Dir, "playlist.txt")).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public void ClickOnTheScrollBarAndTheWheelScrollTheRows()
+        {
+            using App app = App.StartWith(Enumerable.Repeat(1, 25).ToArray());
+            Assert.True(app.Ui(() => MainWindow.MW.scrollBar.Visible));
+            app.Click(() => MainWindow.MW.scrollBar.PointToScreen(new System.Drawing.Point(5, MainWindow.MW.scrollBar.Height - 2)));
+            Assert.True(app.WaitFor(() => !PlScroll.plScrollBgWorker.IsBusy && Playlist.playList.FirstDisplayedScrollingRowIndex == 6));
+            Assert.True(app.Ui(() => MainWindow.MW.scrollButton.Bottom == MainWindow.MW.scrollBar.Height));
+
+            app.Ui(() => { Playlist.canScroll = true; Playlist.playList_MouseWheel(Playlist.playList, new MouseEventArgs(MouseButtons.None, 0, 0, 0, 120)); });
+            Assert.Equal(1, app.Ui(() => Playlist.playList.FirstDisplayedScrollingRowIndex));
         }
     }
 }

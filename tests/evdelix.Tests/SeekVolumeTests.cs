@@ -8,7 +8,7 @@ namespace evdelix.Tests
         [Fact]
         public void ClickOnTheTrackBarMovesThePlayPosition()
         {
-            App app = App.StartWith(60);
+            using App app = App.StartWith(60);
             app.Ui(() => PlayPause.playPauseRelease());
             Assert.True(app.WaitFor(() => Player.track != null && TrackBar.command == "run"));
             // The click centres the button at x = 100, so its left edge goes to 100 - width / 2.
@@ -24,7 +24,7 @@ namespace evdelix.Tests
         [Fact]
         public void ClickOnTheVolumeBarSetsTheLevelOfTheEngineAndMuteBringsItBack()
         {
-            App app = App.StartWith(1);
+            using App app = App.StartWith(1);
             Assert.Equal("100 1", app.Ui(() => MainWindow.MW.volumeValue.Text + " " + Player.soundInterface.SoundVolume));
             // A click 30 px down the bar centres the 10 px button there: its top at 25, level 50.
             app.Click(() => MainWindow.MW.volumeBar.PointToScreen(new Point(5, 30)));
@@ -38,6 +38,18 @@ namespace evdelix.Tests
             app.Ui(() => Mute.muteRelease());
             Assert.True(app.WaitFor(() => !Volume.volumeBgWorker.IsBusy && MainWindow.MW.volumeValue.Text == "50"));
             Assert.Equal("0.5 False", app.Ui(() => Player.soundInterface.SoundVolume + " " + Program.settings[3]));
+        }
+
+        [Fact]
+        public void ClickOnTheTimeSwitchesToTheRemainingTimeAndIsSaved()
+        {
+            using App app = App.StartWith(60);
+            app.Ui(() => PlayPause.playPauseRelease());
+            Assert.True(app.WaitFor(() => MainWindow.MW.timeDisplay.Visible && MainWindow.MW.timeDisplay.Text.StartsWith("00:00:0")));
+            app.Click(() => MainWindow.MW.timeDisplay.PointToScreen(new Point(5, 5)));
+
+            Assert.True(app.WaitFor(() => DisplayInfo.timeDesc && MainWindow.MW.timeDisplay.Text.StartsWith("00:00:5")));
+            Assert.Equal("0000011", System.IO.File.ReadAllLines(System.IO.Path.Combine(app.Dir, "settings.txt"))[0]);
         }
     }
 }

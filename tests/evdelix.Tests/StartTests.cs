@@ -13,7 +13,7 @@ namespace evdelix.Tests
             string first = App.Wav(dir, "a.wav", "Alpha", "First", 3);
             string second = App.Wav(dir, "b.wav", "Beta", "Second", 62);
             File.WriteAllLines(Path.Combine(dir, "playlist.txt"), new[] { first, Path.Combine(dir, "removed.wav"), second });
-            App app = App.Start(dir);
+            using App app = App.Start(dir);
 
             Assert.True(File.Exists(Path.Combine(dir, "settings.txt")));
             Assert.Equal(new[] { "Alpha - First", "00:00:02", "Beta - Second", "00:01:01" }, app.Ui(() => new[] {

@@ -9,7 +9,7 @@ namespace evdelix.Tests
         [Fact]
         public void RenameWritesTheTagsIntoTheFileAndTheRow()
         {
-            App app = App.StartWith(1, 1);
+            using App app = App.StartWith(1, 1);
             app.Ui(() => { Playlist.focusOnPlayList(1); MainWindow.MW.BeginInvoke(new Action(TagEditWindow.openTagEditWin)); });
             app.WaitForDialog();
             Assert.Equal("Artist1 Title1", app.Ui(() => TagEditWindow.TE.edit_artist.Text + " " + TagEditWindow.TE.edit_title.Text));
@@ -28,7 +28,7 @@ namespace evdelix.Tests
         [Fact]
         public void SearchFiltersTheTitlesAndPlaysTheChosenOne()
         {
-            App app = App.StartWith(30, 30, 30);
+            using App app = App.StartWith(30, 30, 30);
             app.Ui(() => { MainWindow.MW.BeginInvoke(new Action(() => { MainWindow.UI_Blocked = true; SearchWindow.showSearchWin(); })); });
             app.WaitForDialog();
             Assert.Equal(3, app.Ui(() => SearchWindow.SW.searchListBox.Items.Count));
