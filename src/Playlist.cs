@@ -112,6 +112,55 @@ namespace evdelix
         {
             return e.Handled || base.ProcessDataGridViewKey(e);
         }
+        static readonly System.Reflection.FieldInfo monoSelectionMode = typeof(DataGridView).GetField("selectionMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        static readonly System.Reflection.MethodInfo monoSelectOnPress = typeof(DataGridView).GetMethod("DoSelectionOnMouseDown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        HitTestInfo monoPress = null;
+        /// <summary>
+        /// Mono's DataGridView makes a pressed cell current before OnCellMouseDown and selects
+        /// after it, whether or not the base handler ran; .NET's does both in
+        /// base.OnCellMouseDown, which OnCellMouseDown's branches rely on. There Mono does both
+        /// in base.OnCellMouseDown too (its CellMouseDown event), and its own selection after
+        /// OnCellClick finds no selection mode.
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            DataGridViewSelectionMode mode = SelectionMode;
+            monoPress = monoSelectOnPress == null ? null : HitTest(e.X, e.Y);
+            base.OnMouseDown(e);
+            if (monoPress != null) monoSelectionMode.SetValue(this, mode);
+            monoPress = null;
+        }
+        protected override bool SetCurrentCellAddressCore(int columnIndex, int rowIndex, bool setAnchorCellAddress, bool validateCurrentCell, bool throughMouseClick)
+        {
+            return (monoPress != null && throughMouseClick) || base.SetCurrentCellAddressCore(columnIndex, rowIndex, setAnchorCellAddress, validateCurrentCell, throughMouseClick);
+        }
+        void monoCellMouseDown(object sender, DataGridViewCellMouseEventArgs e)
+        {
+            if (monoPress == null) return;
+            base.SetCurrentCellAddressCore(e.ColumnIndex, e.RowIndex, false, true, true);
+            monoSelectOnPress.Invoke(this, new object[] { monoPress });
+        }
+        protected override void OnCellClick(DataGridViewCellEventArgs e)
+        {
+            base.OnCellClick(e);
+            if (monoPress != null) monoSelectionMode.SetValue(this, (DataGridViewSelectionMode)(-1));
+        }
+        /// <summary>
+        /// Mono's DataGridView pages and scrolls to a current row from the value of its hidden
+        /// vertical scroll bar, which only its own scrolling moves; here the value follows the
+        /// first shown row. After the MouseWheel handlers it scrolls on the wheel by that bar,
+        /// where .NET's, with the bar off, leaves the wheel to them.
+        /// </summary>
+        protected override void OnScroll(ScrollEventArgs e)
+        {
+            if (monoFirstRow != null) VerticalScrollBar.Value = Math.Min(VerticalScrollBar.Maximum, FirstDisplayedScrollingRowIndex * RowTemplate.Height);
+            base.OnScroll(e);
+        }
+        protected override void OnMouseWheel(MouseEventArgs e)
+        {
+            if (monoFirstRow == null) base.OnMouseWheel(e);
+            else playList_MouseWheel(this, e);
+        }
         //////////////////////////////////////// FUNCTIONS
         public Playlist()
         {
@@ -279,6 +328,7 @@ rightMargin});
             this.MouseEnter += playList_EnablingScrolling;
             this.MouseLeave += playList_DisablingScrolling;
             this.CellDoubleClick += playList_CellDoubleClick;
+            this.CellMouseDown += monoCellMouseDown;
             this.Scroll += playList_Scroll;
             this.MouseWheel += playList_MouseWheel;
             this.KeyDown += playList_KeyDown;
@@ -704,7 +754,9 @@ rightMargin});
             playList.CurrentCell = playList.Rows[newCurrentRowIndex].Cells[3];
             foreach (int i in temp_list)
             {
-                playList.Rows[i].Cells[3].Selected = true;
+                // Mono's DataGridView selects a lone cell where .NET's, in FullRowSelect, selects
+                // its row.
+                playList.Rows[i].Selected = true;
             }
             mySelectedRows.Clear();
             mySelectedRows.AddRange(temp_list);
