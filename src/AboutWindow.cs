@@ -52,7 +52,9 @@ namespace evdelix {
             }
         }
         private void aboutPortfolioLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e) {
-            System.Diagnostics.Process.Start(e.Link.LinkData.ToString());
+            // Mono since 6.6 hands no address to the desktop's opener; there xdg-open is given it.
+            if (Type.GetType("Mono.Runtime") != null) System.Diagnostics.Process.Start("xdg-open", e.Link.LinkData.ToString());
+            else System.Diagnostics.Process.Start(e.Link.LinkData.ToString());
         }
 
         protected override void Dispose(bool disposing) {

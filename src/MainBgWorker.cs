@@ -86,9 +86,9 @@ namespace evdelix
                                         Program.writePlaylistToFile();
                                         Program.writeSettingsToFile();
                                     }
-                                }));
 
-                    Application.Exit();
+                                    Application.Exit();
+                                }));
                 }
             }
             else
@@ -178,6 +178,8 @@ namespace evdelix
                                 WarningWindow.showWarningWindow(Playlist.noFileMessage);
                             }, 
                         null);
+                    if (stoppedByItself)
+                        stopScenario();
                     return;
                 }
 

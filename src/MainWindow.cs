@@ -240,7 +240,9 @@ namespace evdelix
             volumeButton.MouseDown += Volume.volumeButton_MouseDown;
             volumeButton.MouseMove += Volume.volumeButton_MouseMove;
             volumeButton.MouseUp += Volume.volumeButton_MouseUp;
-            volumeBar.MouseDown += Volume.volumeBar_MouseDown;
+            // Mono hands a press on the disabled volumeLevelBar to volumeBar in volumeLevelBar's
+            // coordinates; the press is taken where the pointer is on volumeBar.
+            volumeBar.MouseDown += (sender, e) => Volume.volumeBar_MouseDown(sender, new MouseEventArgs(e.Button, e.Clicks, e.X, volumeBar.PointToClient(MousePosition).Y, e.Delta));
             volumeBar.MouseMove += Volume.volumeBar_MouseMove;
             volumeBar.MouseUp += Volume.volumeBar_MouseUp;
             scrollButton.MouseDown += PlScroll.scrollFront_MouseDown;
@@ -263,7 +265,9 @@ namespace evdelix
             EnabledChanged += (sender, e) => { if (Enabled) BeginInvoke(new Action(() => (ActiveControl ?? this).Focus())); };
             Resize += MainWindow_Resize;
             FormClosing += MainWindow_FormClosing;
-            Load += (sender, e) => MainBgWorker.mainBgWorker.RunWorkerAsync("loadingPlaylist");
+            // Mono raises Load again each time it recreates the window (as ShowInTaskbar does);
+            // Shown comes once.
+            Shown += (sender, e) => MainBgWorker.mainBgWorker.RunWorkerAsync("loadingPlaylist");
         }
 
         /// <summary>

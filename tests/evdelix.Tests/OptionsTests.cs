@@ -24,6 +24,21 @@ namespace evdelix.Tests
         }
 
         [Fact]
+        public void ATripToTheTrayAndBackKeepsThePlaylist()
+        {
+            using App app = App.StartWith(1, 1, 1);
+            // Xvfb has no window manager to minimize the window and no tray to click: the steps
+            // of the minimize handler are taken, and the icon's click handler is called.
+            app.Ui(() => { MainWindow.MW.ShowInTaskbar = false; MainWindow.MW.systemTray.Visible = true; });
+            System.Threading.Thread.Sleep(1000);
+            app.Ui(() => typeof(MainWindow).GetMethod("systemTray_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(MainWindow.MW, new object[] { null, null }));
+            System.Threading.Thread.Sleep(1000);
+
+            Assert.True(app.WaitFor(() => !MainBgWorker.mainBgWorker.IsBusy && MainWindow.MW.ShowInTaskbar));
+            Assert.Equal(3, app.Ui(() => Playlist.playList.Rows.Count));
+        }
+
+        [Fact]
         public void HideAndShowPlaylistSetTheWidthAndTheSavedFlag()
         {
             using App app = App.StartWith(1);

@@ -90,6 +90,19 @@ namespace evdelix.Tests
         }
 
         [Fact]
+        public void ASongEndingOntoAGoneFileWarnsAndStops()
+        {
+            using App app = App.StartWith(1, 30);
+            File.Delete(Path.Combine(app.Dir, "song1.wav"));
+            app.Ui(() => { Playlist.playList.ClearSelection(); PlayPause.playPauseRelease(); });
+            app.WaitForDialog();
+            App.Xdo("key Escape");
+
+            Assert.True(app.WaitFor(() => Player.track == null && !MainBgWorker.mainBgWorker.IsBusy && Player.currentlyPlaying == -1));
+            Assert.Equal("AwesomePlayer play", app.Ui(() => MainWindow.MW.Text + " " + PlayPause.play_pause.Tag));
+        }
+
+        [Fact]
         public void RepeatAndShuffleTogglesAreSavedAndShuffleStartsWithThePlayingSong()
         {
             using App app = App.StartWith(30, 30, 30);

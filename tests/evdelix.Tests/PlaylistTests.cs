@@ -72,17 +72,70 @@ namespace evdelix.Tests
             Assert.Equal(new[] { "song1.wav", "song2.wav", "song0.wav" }, File.ReadAllLines(Path.Combine(app.Dir, "playlist.txt")).Select(Path.GetFileName));
         }
 
-        [Fact]
-        public void ClickOnTheScrollBarAndTheWheelScrollTheRows()
+        private static System.Drawing.Point RowPoint(int row)
         {
-            using App app = App.StartWith(Enumerable.Repeat(1, 25).ToArray());
+            System.Drawing.Rectangle cell = Playlist.playList.GetCellDisplayRectangle(3, row, false);
+            return Playlist.playList.PointToScreen(new System.Drawing.Point(cell.X + 20, cell.Y + cell.Height / 2));
+        }
+
+        /// <summary>
+        /// Clicks a row on the display with the button given, holding the keys given.
+        /// </summary>
+        private static void ClickRow(App app, int row, string keys = "", int button = 1)
+        {
+            System.Drawing.Point point = app.Ui<int, System.Drawing.Point>(RowPoint, row);
+            App.Xdo((keys == "" ? "" : "keydown " + keys + " sleep 0.3 ") + "mousemove " + point.X + " " + point.Y + " click " + button + " sleep 0.3" + (keys == "" ? "" : " keyup " + keys));
+        }
+
+        private static string Selection()
+        {
+            return string.Join(" ", Playlist.mySelectedRows) + "|" + string.Join(" ", Playlist.playList.SelectedRows.Cast<DataGridViewRow>().Select(row => row.Index).OrderBy(i => i)) + "|" + Playlist.playList.CurrentRow?.Index;
+        }
+
+        [Fact]
+        public void ClicksAndShiftArrowsSelectWholeRowsAsTheHandlersSay()
+        {
+            using App app = App.StartWith(1, 1, 1, 1, 1, 1, 1, 1);
+            ClickRow(app, 1);
+            App.Xdo("key --delay 100 shift+Down shift+Down shift+Up");
+            Assert.True(app.WaitFor(() => Selection() == "1 2|1 2|2"), app.Ui(() => Selection()));
+
+            ClickRow(app, 5, "ctrl");
+            Assert.True(app.WaitFor(() => Selection() == "1 2 5|1 2 5|5"), app.Ui(() => Selection()));
+            ClickRow(app, 5, "ctrl");
+            Assert.True(app.WaitFor(() => Selection() == "1 2|1 2|2"), app.Ui(() => Selection()));
+
+            // A click inside the selection keeps it and makes the clicked row current.
+            ClickRow(app, 1);
+            Assert.True(app.WaitFor(() => Selection() == "2 1|1 2|1"), app.Ui(() => Selection()));
+
+            // A right click on another row selects it alone before its menu is made.
+            ClickRow(app, 7, "", 3);
+            Assert.True(app.WaitFor(() => PlMenu.plMenu != null && PlMenu.plMenu.Visible));
+            Assert.Equal("7|7|7 Move down Move to bottom", app.Ui(() => Selection() + " " + string.Join(" ", PlMenu.plMenu.Items.Cast<ToolStripItem>().Where(item => !item.Enabled).Select(item => item.Text))));
+            App.Xdo("key Escape");
+        }
+
+        [Fact]
+        public void ScrollBarWheelAndPagingMoveTheRowsAsAsked()
+        {
+            using App app = App.StartWith(Enumerable.Repeat(1, 30).ToArray());
             Assert.True(app.Ui(() => MainWindow.MW.scrollBar.Visible));
+            ClickRow(app, 2);
             app.Click(() => MainWindow.MW.scrollBar.PointToScreen(new System.Drawing.Point(5, MainWindow.MW.scrollBar.Height - 2)));
-            Assert.True(app.WaitFor(() => !PlScroll.plScrollBgWorker.IsBusy && Playlist.playList.FirstDisplayedScrollingRowIndex == 6));
+            Assert.True(app.WaitFor(() => !PlScroll.plScrollBgWorker.IsBusy && Playlist.playList.FirstDisplayedScrollingRowIndex == 11));
             Assert.True(app.Ui(() => MainWindow.MW.scrollButton.Bottom == MainWindow.MW.scrollBar.Height));
 
-            app.Ui(() => { Playlist.canScroll = true; Playlist.playList_MouseWheel(Playlist.playList, new MouseEventArgs(MouseButtons.None, 0, 0, 0, 120)); });
-            Assert.Equal(1, app.Ui(() => Playlist.playList.FirstDisplayedScrollingRowIndex));
+            // One notch of the wheel over the playlist, which has the keyboard, moves five rows.
+            System.Drawing.Point point = app.Ui<int, System.Drawing.Point>(RowPoint, 15);
+            App.Xdo("mousemove " + point.X + " " + point.Y + " sleep 0.3 click 4");
+            Assert.True(app.WaitFor(() => Playlist.playList.FirstDisplayedScrollingRowIndex != 11));
+            System.Threading.Thread.Sleep(300);
+            Assert.Equal(6, app.Ui(() => Playlist.playList.FirstDisplayedScrollingRowIndex));
+
+            App.Xdo("key --delay 200 Next Next Prior");
+            Assert.True(app.WaitFor(() => Playlist.playList.CurrentRow.Index == 10), app.Ui(() => Selection()));
+            Assert.Equal(10, app.Ui(() => Playlist.playList.FirstDisplayedScrollingRowIndex));
         }
     }
 }

@@ -30,14 +30,18 @@ namespace evdelix.Tests
             app.Click(() => MainWindow.MW.volumeBar.PointToScreen(new Point(5, 30)));
             Assert.True(app.WaitFor(() => !Volume.volumeBgWorker.IsBusy && MainWindow.MW.volumeValue.Text == "50"));
             Assert.Equal(0.5f, app.Ui(() => Player.soundInterface.SoundVolume));
+            // A click below the button lands on the filled part, placed at the button: the same
+            // rule gives its top at 40, level 20.
+            app.Click(() => MainWindow.MW.volumeBar.PointToScreen(new Point(5, 45)));
+            Assert.True(app.WaitFor(() => !Volume.volumeBgWorker.IsBusy && MainWindow.MW.volumeValue.Text == "20"));
 
             app.Ui(() => Mute.muteRelease());
             Assert.True(app.WaitFor(() => !Volume.volumeBgWorker.IsBusy && MainWindow.MW.volumeValue.Text == "0"));
             Assert.Equal("0 True", app.Ui(() => Player.soundInterface.SoundVolume + " " + Program.settings[3]));
 
             app.Ui(() => Mute.muteRelease());
-            Assert.True(app.WaitFor(() => !Volume.volumeBgWorker.IsBusy && MainWindow.MW.volumeValue.Text == "50"));
-            Assert.Equal("0.5 False", app.Ui(() => Player.soundInterface.SoundVolume + " " + Program.settings[3]));
+            Assert.True(app.WaitFor(() => !Volume.volumeBgWorker.IsBusy && MainWindow.MW.volumeValue.Text == "20"));
+            Assert.Equal("0.2 False", app.Ui(() => Player.soundInterface.SoundVolume + " " + Program.settings[3]));
         }
 
         [Fact]
