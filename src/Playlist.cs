@@ -156,6 +156,16 @@ namespace evdelix
             if (monoFirstRow != null) VerticalScrollBar.Value = Math.Min(VerticalScrollBar.Maximum, FirstDisplayedScrollingRowIndex * RowTemplate.Height);
             base.OnScroll(e);
         }
+        /// <summary>
+        /// Mono's DataGridView keeps its first shown row when rows are removed, over empty rows
+        /// at the bottom; .NET's shows as many rows as fit, as here.
+        /// </summary>
+        protected override void OnRowsRemoved(DataGridViewRowsRemovedEventArgs e)
+        {
+            if (monoFirstRow != null && FirstDisplayedScrollingRowIndex > Math.Max(0, RowCount - maxRowsVisible))
+                FirstDisplayedScrollingRowIndex = Math.Max(0, RowCount - maxRowsVisible);
+            base.OnRowsRemoved(e);
+        }
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             if (monoFirstRow == null) base.OnMouseWheel(e);
@@ -1097,14 +1107,14 @@ rightMargin});
                         {
                             playList.Rows.RemoveAt(row.Index);
                         }
+                        playList.ClearSelection();
+                        playList.CurrentCell = null;
+                        mySelectedRows.Clear();
+                        //end of deletion of rows from playlist
+                        //fixing no. column
+                        fixNoColumn();
                     }
                     ));
-                    playList.ClearSelection();
-                    playList.CurrentCell = null;
-                    mySelectedRows.Clear();
-                    //end of deletion of rows from playlist
-                    //fixing no. column
-                    fixNoColumn();
                     //after deleting a song row
                     if (playList.Rows.Count * playList.RowTemplate.Height < maxPlayListHeight)
                     {
@@ -1127,6 +1137,8 @@ rightMargin});
                         indicesInSONGS.Add(Convert.ToInt16(row.Cells[0].Value));
                     }
                     indicesInSONGS.Sort();
+                    MainWindow.MW.Invoke(new Action(() =>
+                    {
                     foreach (DataGridViewRow row in playList.Rows)
                     {
                         int indexInSONGS = indicesInSONGS.IndexOf(Convert.ToInt16(row.Cells[0].Value));
@@ -1136,6 +1148,7 @@ rightMargin});
                         }
                         row.Cells[0].Value = indexInSONGS;
                     }
+                    }));
                     //
                     if (currPlayingFlag)
                     {

@@ -66,7 +66,7 @@ namespace evdelix
             Playlist.SONGS[cellValue].songtitle = newTitle;
             Playlist.SONGS[cellValue].title = newArtist + " - " + newTitle;
 
-            Playlist.playList.Rows[rowIndex].Cells[3].Value = Playlist.SONGS[cellValue].title;
+            MainWindow.MW.Invoke(new Action(() => { Playlist.playList.Rows[rowIndex].Cells[3].Value = Playlist.SONGS[cellValue].title; }));
         }
     }
 

@@ -137,5 +137,25 @@ namespace evdelix.Tests
             Assert.True(app.WaitFor(() => Playlist.playList.CurrentRow.Index == 10), app.Ui(() => Selection()));
             Assert.Equal(10, app.Ui(() => Playlist.playList.FirstDisplayedScrollingRowIndex));
         }
+
+        [Fact]
+        public void DeletingNearTheEndShowsAsManyRowsAsFit()
+        {
+            using App app = App.StartWith(Enumerable.Repeat(1, 30).ToArray());
+            app.Click(() => MainWindow.MW.scrollBar.PointToScreen(new System.Drawing.Point(5, MainWindow.MW.scrollBar.Height - 2)));
+            Assert.True(app.WaitFor(() => !PlScroll.plScrollBgWorker.IsBusy && Playlist.playList.FirstDisplayedScrollingRowIndex == 11));
+            ClickRow(app, 27);
+            ClickRow(app, 29, "shift");
+            App.Xdo("key Delete");
+            Assert.True(app.WaitFor(() => !Playlist.playlistBusy && Playlist.playList.Rows.Count == 27));
+            Assert.Equal("8 True", app.Ui(() => Playlist.playList.FirstDisplayedScrollingRowIndex + " " + (MainWindow.MW.scrollButton.Bottom == MainWindow.MW.scrollBar.Height)));
+
+            // When the rest fits, the rows above come back.
+            ClickRow(app, 10);
+            ClickRow(app, 26, "shift");
+            App.Xdo("key Delete");
+            Assert.True(app.WaitFor(() => !Playlist.playlistBusy && Playlist.playList.Rows.Count == 10));
+            Assert.Equal(0, app.Ui(() => Playlist.playList.FirstDisplayedScrollingRowIndex));
+        }
     }
 }
