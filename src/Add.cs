@@ -169,7 +169,7 @@ namespace evdelix {
                 if ((result = MainWindow.MW.fbd.ShowDialog(MainWindow.MW)) == DialogResult.OK) { 
                     // The whole tree is searched. The extension test ignores case and matches the
                     // types listed in fileFormats.
-                    files = Directory.EnumerateFiles(MainWindow.MW.fbd.SelectedPath, "*.*", SearchOption.AllDirectories).
+                    files = filesInTree(MainWindow.MW.fbd.SelectedPath).
                     Where(path => {
                         string s = path.ToLowerInvariant();
                         return s.EndsWith(".wav") || s.EndsWith(".ogg") || s.EndsWith(".mp3") || s.EndsWith(".flac") ||
@@ -180,6 +180,19 @@ namespace evdelix {
                     Program.writeSettingsToFile();
                 }
             } 
+        }
+        /// <summary>
+        /// The files of a folder and of its subfolders. A folder that may not be read is left out
+        /// with its subfolders, and the rest are still searched.
+        /// </summary>
+        internal static System.Collections.Generic.IEnumerable<string> filesInTree(string folder) {
+            string[] files;
+            try {
+                files = Directory.GetFiles(folder);
+            } catch (UnauthorizedAccessException) {
+                return new string[0];
+            }
+            return files.Concat(Directory.GetDirectories(folder).SelectMany(filesInTree));
         }
         /// <summary>
         /// The list is walked backwards so that RemoveAt does not shift the items still to be

@@ -45,9 +45,9 @@ namespace evdelix
 				SONG_TITLE = SONG_TITLE.Remove (SONG_TITLE.Length - 1, 1);
 				haveToBeShortened = true;
 			}
-			if (haveToBeShortened) {
-				// Replaces the last four characters with " ...". This requires at least four
-				// characters to remain, or the index goes out of range.
+			if (haveToBeShortened && SONG_TITLE.Length >= 4) {
+				// Replaces the last four characters with " ...". With fewer than four characters
+				// left, they are shown as they are.
 				SONG_TITLE[SONG_TITLE.Length - 4] = ' ';
 				for (int i = SONG_TITLE.Length - 3; i < SONG_TITLE.Length; i++) {
 					SONG_TITLE[i] = '.';
@@ -180,7 +180,7 @@ namespace evdelix
 								if (Convert.ToDateTime (newTime) > Convert.ToDateTime (Player.currentSongDisplayTotalTime) && !timeDesc) {
 									newTime = Player.currentSongDisplayTotalTime;
 								}
-								timeWorker.ReportProgress (1);
+								timeWorker.ReportProgress (1, newTime);
 							}
 						}
 					} catch {
@@ -206,9 +206,10 @@ namespace evdelix
 
 			switch (percent) {
 				case 1:
-					// The hide, set and show sequence repaints the label in one step.
+					// The hide, set and show sequence repaints the label in one step. The text is the
+					// one reported, as the worker may already be working out the next.
 					MainWindow.MW.timeDisplay.Hide ();
-					MainWindow.MW.timeDisplay.Text = newTime;
+					MainWindow.MW.timeDisplay.Text = (String)e.UserState;
 					MainWindow.MW.timeDisplay.Show ();
 					break;
 

@@ -302,9 +302,10 @@ namespace evdelix
         {
             if (option)
             {
-                // Both loops start only if neither is busy, so a second call cannot start either
-                // one twice.
-                if (!DisplayInfo.timeWorker.IsBusy && !TrackBar.loopedWorker.IsBusy)
+                // The loops start when neither is busy, or when they were told to leave and may
+                // still be finishing. A loop still running sees "run" and goes on, so neither is
+                // started twice.
+                if (!DisplayInfo.timeWorker.IsBusy && !TrackBar.loopedWorker.IsBusy || TrackBar.command == "leave")
                 {
                     TrackBar.command = "run";
                     DisplayInfo.command = "run";
@@ -312,8 +313,8 @@ namespace evdelix
 
                     // RunWorkerAsync is posted to the UI thread so the loops' progress events are
                     // raised there.
-                    MainWindow.MW.BeginInvoke(new Action(() => TrackBar.loopedWorker.RunWorkerAsync()));
-                    MainWindow.MW.BeginInvoke(new Action(() => DisplayInfo.timeWorker.RunWorkerAsync()));
+                    MainWindow.MW.BeginInvoke(new Action(() => { if (!TrackBar.loopedWorker.IsBusy) TrackBar.loopedWorker.RunWorkerAsync(); }));
+                    MainWindow.MW.BeginInvoke(new Action(() => { if (!DisplayInfo.timeWorker.IsBusy) DisplayInfo.timeWorker.RunWorkerAsync(); }));
                 }
             }
             else

@@ -135,10 +135,10 @@ namespace evdelix
             {
                 plScrollGrabbed = true;
                 // BeginInvoke puts the start on the UI message queue, so the handler returns at
-                // once.
+                // once. A start queued behind another finds the worker busy and is dropped.
                 MainWindow.MW.BeginInvoke((Action)delegate()
                 {
-                    plScrollBgWorker.RunWorkerAsync(new object[] { "buttonMouseDown", sender, e });
+                    if (!plScrollBgWorker.IsBusy) plScrollBgWorker.RunWorkerAsync(new object[] { "buttonMouseDown", sender, e });
                 });
             }
         }
@@ -149,7 +149,7 @@ namespace evdelix
             {
                 MainWindow.MW.BeginInvoke((Action)delegate()
                 {
-                    plScrollBgWorker.RunWorkerAsync(new object[] { "buttonMouseMove", sender, e });
+                    if (!plScrollBgWorker.IsBusy) plScrollBgWorker.RunWorkerAsync(new object[] { "buttonMouseMove", sender, e });
                 });
             }
         }
@@ -164,7 +164,7 @@ namespace evdelix
                 {
                     MainWindow.MW.BeginInvoke((Action)delegate()
                     {
-                        plScrollBgWorker.RunWorkerAsync(new object[] { "buttonMouseUp" });
+                        if (!plScrollBgWorker.IsBusy) plScrollBgWorker.RunWorkerAsync(new object[] { "buttonMouseUp" });
                     });
                 }
                 plScrollGrabbed = false;
@@ -178,7 +178,7 @@ namespace evdelix
                 plScrollGrabbed = true;
                 MainWindow.MW.BeginInvoke((Action)delegate()
                 {
-                    plScrollBgWorker.RunWorkerAsync(new object[] { "barMouseDown", sender, e });
+                    if (!plScrollBgWorker.IsBusy) plScrollBgWorker.RunWorkerAsync(new object[] { "barMouseDown", sender, e });
                 });
             }
         }
@@ -189,7 +189,7 @@ namespace evdelix
             {
                 MainWindow.MW.BeginInvoke((Action)delegate()
                 {
-                    plScrollBgWorker.RunWorkerAsync(new object[] { "barMouseMove", sender, e });
+                    if (!plScrollBgWorker.IsBusy) plScrollBgWorker.RunWorkerAsync(new object[] { "barMouseMove", sender, e });
                 });
             }
         }
@@ -202,7 +202,7 @@ namespace evdelix
                 {
                     MainWindow.MW.BeginInvoke((Action)delegate()
                     {
-                        plScrollBgWorker.RunWorkerAsync(new object[] { "barMouseUp" });
+                        if (!plScrollBgWorker.IsBusy) plScrollBgWorker.RunWorkerAsync(new object[] { "barMouseUp" });
                     });
                 }
                 plScrollGrabbed = false;

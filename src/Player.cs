@@ -21,15 +21,15 @@ namespace evdelix
             if (reason == StopEventCause.SoundFinishedPlaying)
             {
                 Console.WriteLine("The track finished itself!");
-                // If the main worker is busy, the end event is dropped and no follow-up action
-                // runs.
+                // If the main worker is busy, here or when the queued start runs, the end event is
+                // dropped and no follow-up action runs.
                 if (!MainBgWorker.mainBgWorker.IsBusy)
                 {
                     // The callback arrives on an irrKlang thread, so the worker is started on the
                     // UI thread through BeginInvoke, which does not block the audio thread.
                     MW.BeginInvoke((Action)(() =>
                     {
-                        MainBgWorker.mainBgWorker.RunWorkerAsync("stoppedbyitself");
+                        if (!MainBgWorker.mainBgWorker.IsBusy) MainBgWorker.mainBgWorker.RunWorkerAsync("stoppedbyitself");
                     }));
 
                 }
@@ -280,6 +280,8 @@ namespace evdelix
                 track.Stop();
                 track.Dispose();
                 track = null;
+                // GetSoundSource added the source to the engine, which keeps it until it is removed.
+                soundInterface.RemoveSoundSource(file.Name);
                 file = null;
             }
         }

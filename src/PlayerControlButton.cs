@@ -344,7 +344,11 @@ namespace evdelix {
          int diameter = 1;
          GraphicsPath path = new GraphicsPath();
          path.AddEllipse(diameter, diameter, button.Width - (2 * diameter), button.Height - (2 * diameter));
+         Region oldRegion = button.Region;
          button.Region = new Region(path);
+         // The region keeps its own copy of the path, and the last paint's region is done with.
+         path.Dispose();
+         oldRegion?.Dispose();
       }
 
       public static void PlayerControlButton_KeyDown(object sender, KeyEventArgs e)
@@ -392,6 +396,8 @@ namespace evdelix {
       {
          if (MainWindow.UI_Blocked || PlScroll.plScrollGrabbed || TrackBar.grabbed || Volume.mouseDown || Playlist.plMousePressed || MainWindow.playlist_animating)
          {
+            // The held key's release still ends its press, with no action, so later keys work.
+            if (e.KeyData == keyPressed && plCtrlBtnState == "keyPressed") { keyPressed = Keys.None; plCtrlBtnState = string.Empty; }
             e.SuppressKeyPress = true;
             return;
          }

@@ -545,10 +545,10 @@ namespace evdelix
                 {
                     // Moves notElement out of the first or last slot by swapping it with a random
                     // slot. If neither value matches, both bounds stay 0, Next returns 0, and the
-                    // value 0 is swapped with the first slot.
+                    // first slot is swapped with itself.
                     int firstIndexToReplace = 0;
                     int lastIndexToReplace = 0;
-                    int notElement = 0;
+                    int notElement = shuffleList.First();
 
                     if (notFirstElementValue == shuffleList.First())
                     {

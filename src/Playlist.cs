@@ -1137,15 +1137,14 @@ rightMargin});
                         indicesInSONGS.Add(Convert.ToInt16(row.Cells[0].Value));
                     }
                     indicesInSONGS.Sort();
+                    // Each old index maps to its place among those left; the shuffle list is
+                    // mapped in one pass, so an entry already rewritten is not taken for an old one.
+                    RepeatShuffle.shuffleList = RepeatShuffle.shuffleList.Select(index => indicesInSONGS.IndexOf(index)).ToList();
                     MainWindow.MW.Invoke(new Action(() =>
                     {
                     foreach (DataGridViewRow row in playList.Rows)
                     {
                         int indexInSONGS = indicesInSONGS.IndexOf(Convert.ToInt16(row.Cells[0].Value));
-                        if (RepeatShuffle.shuffleList.Count > 0)
-                        {
-                            RepeatShuffle.shuffleList[RepeatShuffle.shuffleList.IndexOf(Convert.ToInt16(row.Cells[0].Value))] = indexInSONGS;
-                        }
                         row.Cells[0].Value = indexInSONGS;
                     }
                     }));

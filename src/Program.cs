@@ -61,7 +61,8 @@ namespace evdelix
             }
 
             // Each character is one flag digit, e.g. "0100011" means repeat on, timeDesc on,
-            // reserved on. A missing line makes arr1 null and the loop below throws.
+            // reserved on. A missing line makes arr1 null and the loop below throws, which the
+            // catch below takes as a broken file.
             string arr1 = sw1.ReadLine();  // Shuffle, Repeat, PauseOnMinimize, Mute, MinimizeToSysTray, TimeDesc, settings[6] = true (last one is reserved for later additions)
 
             string arr2 = sw1.ReadLine();  // VolumeButtonPos
@@ -70,12 +71,22 @@ namespace evdelix
 
             string arr4 = sw1.ReadLine();  // lastBrowsedFolderPath
 
-            // Only as many flags are set as there are digits. A shorter line leaves the remaining
-            // flags at their current values. A longer line runs past the array.
-            for (int i = 0; i < arr1.Length; i++) { settings[i] = Convert.ToBoolean(char.GetNumericValue(arr1[i])); }
-            // Convert.ToInt16 throws on non-numeric text, and on values outside -32768..32767.
-            Volume.volumeButtonPos = Convert.ToInt16(arr2);
-            Mute.prevVolumeButtonPos = Convert.ToInt16(arr3);
+            try
+            {
+                // Only as many flags are set as there are digits. A shorter line leaves the
+                // remaining flags at their current values. A longer line runs past the array.
+                for (int i = 0; i < arr1.Length; i++) { settings[i] = Convert.ToBoolean(char.GetNumericValue(arr1[i])); }
+                // Convert.ToInt16 throws on non-numeric text, and on values outside -32768..32767.
+                Volume.volumeButtonPos = Convert.ToInt16(arr2);
+                Mute.prevVolumeButtonPos = Convert.ToInt16(arr3);
+            }
+            catch (Exception)
+            {
+                // An empty or broken file is dropped, and the start goes on as with no file.
+                sw1.Close();
+                File.Delete(settingsFilePath);
+                readSettingsFromFile(); return;
+            }
 
             // A saved folder that no longer exists falls back to the Desktop.
             if (Directory.Exists(arr4)) { Add.lastBrowsedFolderPath = arr4; }

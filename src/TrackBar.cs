@@ -108,8 +108,9 @@ namespace evdelix
                 if (Player.track != null && e.Button == MouseButtons.Left)
                 {
                     // Started through BeginInvoke, and only if the worker is idle, so events
-                    // arriving while it is busy are dropped.
-                    if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { onClickWorker.RunWorkerAsync(new object[3] { "trackBarButtonMouseDown", sender, e }); } )); }
+                    // arriving while it is busy are dropped. grabbed is set here, so a release
+                    // handled before the queued start still ends the drag.
+                    if (!onClickWorker.IsBusy) { grabbed = true; MainWindow.MW.BeginInvoke((Action)(() => { if (!onClickWorker.IsBusy) onClickWorker.RunWorkerAsync(new object[3] { "trackBarButtonMouseDown", sender, e }); } )); }
                 }
                 else
                 {
@@ -124,14 +125,14 @@ namespace evdelix
             {
                 if (Player.track != null && grabbed)
                 {
-                    if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { onClickWorker.RunWorkerAsync(new object[3] { "trackBarButtonMouseMove", sender, e }); } )); }
+                    if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { if (!onClickWorker.IsBusy) onClickWorker.RunWorkerAsync(new object[3] { "trackBarButtonMouseMove", sender, e }); } )); }
                 }
             }
         }
 
         public static void tbButton_MouseUp(object sender, MouseEventArgs e)
         {
-            if (Player.track != null && grabbed) { if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { onClickWorker.RunWorkerAsync(new object[3] { "trackBarButtonMouseUp", sender, e }); } )); } }
+            if (Player.track != null && grabbed) { if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { if (!onClickWorker.IsBusy) onClickWorker.RunWorkerAsync(new object[3] { "trackBarButtonMouseUp", sender, e }); } )); } }
 
             // Cleared here as well as in the workers, so a release always ends the drag even if
             // the worker was busy.
@@ -143,7 +144,7 @@ namespace evdelix
         {
             if (PlayerControlButton.plCtrlBtnState == String.Empty && !MainWindow.lrArrowPressed)
             {
-                if (Player.track != null && e.Button == MouseButtons.Left) { if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { onClickWorker.RunWorkerAsync(new object[3] { "trackBarBarMouseDown", sender, e }); } )); } }
+                if (Player.track != null && e.Button == MouseButtons.Left) { if (!onClickWorker.IsBusy) { grabbed = true; MainWindow.MW.BeginInvoke((Action)(() => { if (!onClickWorker.IsBusy) onClickWorker.RunWorkerAsync(new object[3] { "trackBarBarMouseDown", sender, e }); } )); } }
             }
         }
 
@@ -151,13 +152,13 @@ namespace evdelix
         {
             if (PlayerControlButton.plCtrlBtnState == String.Empty && grabbed)
             {
-                if (Player.track != null && grabbed) { if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { onClickWorker.RunWorkerAsync(new object[3] { "trackBarBarMouseMove", sender, e }); } )); } }
+                if (Player.track != null && grabbed) { if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { if (!onClickWorker.IsBusy) onClickWorker.RunWorkerAsync(new object[3] { "trackBarBarMouseMove", sender, e }); } )); } }
             }
         }
 
         public static void tbBar_MouseUp(object sender, MouseEventArgs e)
         {
-            if (Player.track != null && grabbed) { if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { onClickWorker.RunWorkerAsync(new object[3] { "trackBarBarMouseUp", sender, e }); } )); } }
+            if (Player.track != null && grabbed) { if (!onClickWorker.IsBusy) { MainWindow.MW.BeginInvoke((Action)(() => { if (!onClickWorker.IsBusy) onClickWorker.RunWorkerAsync(new object[3] { "trackBarBarMouseUp", sender, e }); } )); } }
 
             grabbed = false;
         }
@@ -217,7 +218,6 @@ namespace evdelix
             #region trackBarButtonMouseDown
             if ((args[0] as string) == "trackBarButtonMouseDown")
             {
-                grabbed = true;
                 command = "sleep"; DisplayInfo.command = "sleep";
                 stopWatch.Stop();
                 
@@ -248,7 +248,6 @@ namespace evdelix
 
             else if ((args[0] as string) == "trackBarBarMouseDown")
             {
-                grabbed = true;
                 command = "sleep"; DisplayInfo.command = "sleep";
 
                 stopWatch.Stop();
@@ -304,7 +303,7 @@ namespace evdelix
                     if (!Player.track.Paused)
                     {
                         tbButtonMutableCoor = Convert.ToInt16(((MainWindow.MW.slider.Width - MainWindow.MW.sliderButton.Width) * stopWatch.ElapsedMilliseconds / Player.currentSongLength) + TrackBar.xOffset);
-                        tbButtonMutableCoor = verifyTrackBarButtonPos(tbButtonMutableCoor, false);
+                        tbButtonMutableCoor = verifyTrackBarButtonPos(tbButtonMutableCoor, true);
 
                         // Reaching the start resets the offset and restarts timing from zero, so
                         // the position does not go negative.
@@ -331,7 +330,7 @@ namespace evdelix
                         MainWindow.MW.Invoke((Action)(() => { MainWindow.MW.timeDisplay.Text = text; updateTrackBar(tbButtonMutableCoor, tbButtonFixedCoor); } ));
                     }
                 }
-                catch { Console.WriteLine("track = null"); }
+                catch { Console.WriteLine("track = null"); if (command == "sleep") command = "run"; }
             }
         }
 
@@ -350,11 +349,11 @@ namespace evdelix
         public static void onClickWorker_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
             // Move events that arrived while the worker was busy were dropped, including possibly
-            // the mouse-up. If the drag has ended, the seek is finished here.
+            // the mouse-up. If the drag or press has ended, the seek is finished here.
             if (!TrackBar.grabbed)
             {
-                if ((args[0] as string) == "trackBarButtonMouseMove") { mouseUp(); if (Playlist.playList.SelectedRows.Count > 0) { Playlist.focusOnPlayList(); } }
-                else if ((args[0] as string) == "trackBarBarMouseMove") { mouseUp(); }
+                if ((args[0] as string) == "trackBarButtonMouseMove" || (args[0] as string) == "trackBarButtonMouseDown") { mouseUp(); if (Playlist.playList.SelectedRows.Count > 0) { Playlist.focusOnPlayList(); } }
+                else if ((args[0] as string) == "trackBarBarMouseMove" || (args[0] as string) == "trackBarBarMouseDown") { mouseUp(); }
             }
         }
         #endregion

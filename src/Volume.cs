@@ -151,9 +151,9 @@ namespace evdelix
 				}
 
 				// Starting the worker through BeginInvoke defers it until this mouse event is
-				// fully handled.
+				// fully handled. A start queued behind another finds the worker busy and is dropped.
 				MainWindow.MW.BeginInvoke (new Action (() => {
-					Volume.volumeBgWorker.RunWorkerAsync (new object[] {"buttonMouseDown", sender, e});
+					if (!Volume.volumeBgWorker.IsBusy) Volume.volumeBgWorker.RunWorkerAsync (new object[] {"buttonMouseDown", sender, e});
 				}));
 				mouseDown = true;
 			}
@@ -165,7 +165,7 @@ namespace evdelix
 			// a time.
 			if (mouseDown && !Volume.volumeBgWorker.IsBusy) {
 				MainWindow.MW.BeginInvoke (new Action (() => {
-					Volume.volumeBgWorker.RunWorkerAsync (new object[] {"buttonMouseMove", sender, e});
+					if (!Volume.volumeBgWorker.IsBusy) Volume.volumeBgWorker.RunWorkerAsync (new object[] {"buttonMouseMove", sender, e});
 				}));
 				
 			}
@@ -189,7 +189,7 @@ namespace evdelix
 				}
 
 				MainWindow.MW.BeginInvoke (new Action (() => {
-					Volume.volumeBgWorker.RunWorkerAsync (new object[] {"barMouseDown", sender, e});
+					if (!Volume.volumeBgWorker.IsBusy) Volume.volumeBgWorker.RunWorkerAsync (new object[] {"barMouseDown", sender, e});
 				}));
 				mouseDown = true;
 			}
@@ -199,7 +199,7 @@ namespace evdelix
 		{
 			if (mouseDown && !Volume.volumeBgWorker.IsBusy) {
 				MainWindow.MW.BeginInvoke (new Action (() => {
-					Volume.volumeBgWorker.RunWorkerAsync (new object[] {"barMouseMove", sender, e});
+					if (!Volume.volumeBgWorker.IsBusy) Volume.volumeBgWorker.RunWorkerAsync (new object[] {"barMouseMove", sender, e});
 				}));
 			}
 		}

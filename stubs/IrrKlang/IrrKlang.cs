@@ -3,6 +3,7 @@
 // still while paused, and at the source's length (read from the file with TagLibSharp) the sound
 // finishes and its receiver is told so from the stand-in's own timer thread. No sound is made.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 
@@ -21,20 +22,35 @@ namespace IrrKlang
 
         internal ISoundSource(string path)
         {
+            Name = path;
             using (TagLib.File file = TagLib.File.Create(path))
             {
                 length = (uint)file.Properties.Duration.TotalMilliseconds;
             }
         }
+
+        public string Name { get; }
     }
 
     public class ISoundEngine
     {
         public float SoundVolume { get; set; } = 1.0f;
 
+        // The sources the engine holds, by name, until they are removed.
+        private readonly Dictionary<string, ISoundSource> sources = new Dictionary<string, ISoundSource>();
+
         public ISoundSource GetSoundSource(string path, bool preload)
         {
-            return new ISoundSource(path);
+            lock (sources)
+            {
+                if (!sources.TryGetValue(path, out ISoundSource source)) sources[path] = source = new ISoundSource(path);
+                return source;
+            }
+        }
+
+        public void RemoveSoundSource(string name)
+        {
+            lock (sources) sources.Remove(name);
         }
 
         public ISound Play2D(ISoundSource source, bool loop, bool startPaused, bool enableSoundEffects)

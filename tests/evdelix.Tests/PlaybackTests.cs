@@ -45,6 +45,10 @@ namespace evdelix.Tests
                 int[] next = Player.getNewRowAndSongIndex("next", 1);
                 return RepeatShuffle.shuffleList.Distinct().Count() + " " + (next[1] == RepeatShuffle.shuffleList[0] && next[1] != 1);
             }));
+            // Song 0 begins the new order about half the time, as song 2 does.
+            Assert.InRange(app.Ui(() => Enumerable.Range(0, 300).Count(i => {
+                RepeatShuffle.shuffleList.Clear(); RepeatShuffle.shuffleList.AddRange(new[] { 2, 0, 1 }); Player.currentlyPlaying = 1;
+                return Player.getNewRowAndSongIndex("next", 1)[1] == 0; })), 100, 200);
         }
 
         [Fact]
@@ -62,6 +66,13 @@ namespace evdelix.Tests
             app.Ui(() => PlayPause.playPauseRelease());
             Assert.True(app.WaitFor(() => !Player.track.Paused && PlayPause.play_pause.Tag.ToString() == "pause"));
             Assert.InRange(app.Ui(() => Player.track.PlayPosition), paused, paused + 1000);
+
+            // Loops told to leave and asked to run before they have finished go on running.
+            app.Ui(() => { MainBgWorker.playbackBgWkrs(false); System.Threading.Thread.Sleep(200); MainBgWorker.playbackBgWkrs(true); });
+            string shown = app.Ui(() => MainWindow.MW.timeDisplay.Text);
+            System.Threading.Thread.Sleep(1500);
+            Assert.Equal("run True True", app.Ui(() => TrackBar.command + " " + TrackBar.loopedWorker.IsBusy + " " + DisplayInfo.timeWorker.IsBusy));
+            Assert.NotEqual(shown, app.Ui(() => MainWindow.MW.timeDisplay.Text));
         }
 
         [Fact]

@@ -139,6 +139,20 @@ namespace evdelix.Tests
         }
 
         [Fact]
+        public void DeleteAfterASortKeepsTheShuffleOrderOfTheSongsLeft()
+        {
+            using App app = App.StartWith(33, 32, 31, 30);
+            app.Ui(() => { Playlist.focusOnPlayList(0); PlayPause.playPauseRelease(); });
+            Assert.True(app.WaitFor(() => Player.currentlyPlaying == 0 && !MainBgWorker.mainBgWorker.IsBusy));
+            app.Ui(() => { Program.settings[0] = true; RepeatShuffle.shuffleList.AddRange(new[] { 0, 3, 1, 2 }); TopMenu.byLengthToolStripMenuItem_Click(null, null); });
+            Assert.Equal("1.3 2.2 3.1 4.0", app.Ui(() => Rows()));
+            app.Ui(() => { Playlist.focusOnPlayList(2); Playlist.playlistBgWkr.RunWorkerAsync(new object[] { "delete" }); });
+
+            Assert.True(app.WaitFor(() => !Playlist.playlistBgWkr.IsBusy && Playlist.playList.Rows.Count == 3));
+            Assert.Equal("1.3 2.2 3.0|0 2 1", app.Ui(() => Rows() + "|" + string.Join(" ", RepeatShuffle.shuffleList)));
+        }
+
+        [Fact]
         public void DeletingNearTheEndShowsAsManyRowsAsFit()
         {
             using App app = App.StartWith(Enumerable.Repeat(1, 30).ToArray());

@@ -19,6 +19,14 @@ namespace evdelix.Tests
                 (100 - MainWindow.MW.sliderButton.Width / 2) * Player.currentSongLength / (MainWindow.MW.slider.Width - MainWindow.MW.sliderButton.Width) });
             Assert.InRange(got[0], got[1], got[1] + 1500);
             Assert.True(app.WaitFor(() => Player.track.PlayPosition > 2000 + (100 - MainWindow.MW.sliderButton.Width / 2) * Player.currentSongLength / (MainWindow.MW.slider.Width - MainWindow.MW.sliderButton.Width)));
+
+            // A click released before its press is handled, as when the window is busy, seeks all
+            // the same and ends the press.
+            Point point = app.Ui(() => MainWindow.MW.slider.PointToScreen(new Point(180, 5)));
+            app.Ui(() => { MainWindow.MW.BeginInvoke(new System.Action(() => System.Threading.Thread.Sleep(500))); });
+            App.Xdo("mousemove " + point.X + " " + point.Y + " click 1");
+            Assert.True(app.WaitFor(() => !TrackBar.grabbed && TrackBar.command == "run" && !TrackBar.onClickWorker.IsBusy
+                && Player.track.PlayPosition > (180 - MainWindow.MW.sliderButton.Width / 2) * Player.currentSongLength / (MainWindow.MW.slider.Width - MainWindow.MW.sliderButton.Width)));
         }
 
         [Fact]

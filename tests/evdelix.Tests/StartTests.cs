@@ -13,9 +13,11 @@ namespace evdelix.Tests
             string first = App.Wav(dir, "a.wav", "Alpha", "First", 3);
             string second = App.Wav(dir, "b.wav", "Beta", "Second", 62);
             File.WriteAllLines(Path.Combine(dir, "playlist.txt"), new[] { first, Path.Combine(dir, "removed.wav"), second });
+            // An empty settings file, as an interrupted write leaves it, gives the defaults.
+            File.WriteAllText(Path.Combine(dir, "settings.txt"), "");
             using App app = App.Start(dir);
 
-            Assert.True(File.Exists(Path.Combine(dir, "settings.txt")));
+            Assert.Equal("0000001", File.ReadAllLines(Path.Combine(dir, "settings.txt"))[0]);
             Assert.Equal(new[] { "Alpha - First", "00:00:02", "Beta - Second", "00:01:01" }, app.Ui(() => new[] {
                 Playlist.playList.Rows[0].Cells[3].Value.ToString(), Playlist.playList.Rows[0].Cells[4].Value.ToString(),
                 Playlist.playList.Rows[1].Cells[3].Value.ToString(), Playlist.playList.Rows[1].Cells[4].Value.ToString() }));
