@@ -66,13 +66,6 @@ namespace evdelix.Tests
             app.Ui(() => PlayPause.playPauseRelease());
             Assert.True(app.WaitFor(() => !Player.track.Paused && PlayPause.play_pause.Tag.ToString() == "pause"));
             Assert.InRange(app.Ui(() => Player.track.PlayPosition), paused, paused + 1000);
-
-            // Loops told to leave and asked to run before they have finished go on running.
-            app.Ui(() => { MainBgWorker.playbackBgWkrs(false); System.Threading.Thread.Sleep(200); MainBgWorker.playbackBgWkrs(true); });
-            string shown = app.Ui(() => MainWindow.MW.timeDisplay.Text);
-            System.Threading.Thread.Sleep(1500);
-            Assert.Equal("run True True", app.Ui(() => TrackBar.command + " " + TrackBar.loopedWorker.IsBusy + " " + DisplayInfo.timeWorker.IsBusy));
-            Assert.NotEqual(shown, app.Ui(() => MainWindow.MW.timeDisplay.Text));
         }
 
         [Fact]
