@@ -397,7 +397,7 @@ namespace evdelix {
          if (MainWindow.UI_Blocked || PlScroll.plScrollGrabbed || TrackBar.grabbed || Volume.mouseDown || Playlist.plMousePressed || MainWindow.playlist_animating)
          {
             // The held key's release still ends its press, with no action, so later keys work.
-            if (e.KeyData == keyPressed && plCtrlBtnState == "keyPressed") { keyPressed = Keys.None; plCtrlBtnState = string.Empty; }
+            if (e.KeyData == keyPressed) { keyPressed = Keys.None; plCtrlBtnState = string.Empty; }
             e.SuppressKeyPress = true;
             return;
          }

@@ -41,16 +41,13 @@ namespace IrrKlang
 
         public ISoundSource GetSoundSource(string path, bool preload)
         {
-            lock (sources)
-            {
-                if (!sources.TryGetValue(path, out ISoundSource source)) sources[path] = source = new ISoundSource(path);
-                return source;
-            }
+            if (!sources.TryGetValue(path, out ISoundSource source)) sources[path] = source = new ISoundSource(path);
+            return source;
         }
 
         public void RemoveSoundSource(string name)
         {
-            lock (sources) sources.Remove(name);
+            sources.Remove(name);
         }
 
         public ISound Play2D(ISoundSource source, bool loop, bool startPaused, bool enableSoundEffects)
