@@ -312,14 +312,14 @@ namespace evdelix {
 
         /// <summary>
         /// Worker entry point. The argument "addfiles" or "addfolder" loses its "add" prefix to
-        /// give addWhat. When settings[6] is off, bg switches the view first, and the 400 ms sleep
+        /// give addWhat. When WinShown is off, bg switches the view first, and the 400 ms sleep
         /// lets that finish before the dialog opens.
         /// </summary>
         public static void addBgWkr_DoWork(object sender, DoWorkEventArgs e) {
             arg = e.Argument as string;
             if (arg == "addfiles" || arg == "addfolder") {
                 bool tempTrackerCondition = false;
-                if (!Program.settings[6]) {
+                if (!Program.settings[(int)DictKeys.WinShown]) {
                     tempTrackerCondition = true;
                 }
 
@@ -447,7 +447,7 @@ namespace evdelix {
             }
         }
         private static void bg() {
-            if (!Program.settings[6]) { 
+            if (!Program.settings[(int)DictKeys.WinShown]) { 
                 TopMenu.togglePlaylist_Scenario();
             }
         }

@@ -487,7 +487,7 @@ namespace evdelix
 
                     // If the playlist panel is hidden, it is shown first. The 400 ms wait gives it
                     // time to appear before the dialog opens.
-                    if (!Program.settings[6])
+                    if (!Program.settings[(int)DictKeys.WinShown])
                     {
                         fastTrigger = true;
                     }
@@ -496,7 +496,7 @@ namespace evdelix
 
                     mainBgWorker.ReportProgress(1, "button");
                     MainWindow.MW.Invoke(
-                        new Action(() => { if (!Program.settings[6]) TopMenu.togglePlaylist_Scenario(); }));
+                        new Action(() => { if (!Program.settings[(int)DictKeys.WinShown]) TopMenu.togglePlaylist_Scenario(); }));
 
                     if (fastTrigger)
                     {
@@ -846,9 +846,9 @@ namespace evdelix
 
                             break;
                         case 7:
-                            // settings[6] decides whether the playlist panel is shown after
+                            // WinShown decides whether the playlist panel is shown after
                             // loading.
-                            if (!Program.settings[6])
+                            if (!Program.settings[(int)DictKeys.WinShown])
                             {
                                 Playlist.playList.ClearSelection();
                                 Playlist.playList.Hide();

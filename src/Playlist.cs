@@ -324,7 +324,7 @@ rightMargin});
             this.ScrollBars = System.Windows.Forms.ScrollBars.None;
             this.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
             this.ShowCellToolTips = false;
-            this.Size = new System.Drawing.Size(393, 0);
+            this.Size = new System.Drawing.Size(playlistNoScrollWidth, 0);
             this.StandardTab = true;
             this.TabIndex = 0;
             this.TabStop = false;

@@ -21,7 +21,7 @@ namespace evdelix
         /// Indices must stay aligned with the digit string written by writeSettingsToFile and read
         /// back by readSettingsFromFile; reordering them scrambles saved settings.
         /// </summary>
-        public static bool[] settings = new bool[7];    //array of settings [shuffle, repeat, pauseOnMinimize, mute, minimizeToSysTray, timeDesc, (reserved)]
+        public static bool[] settings = new bool[7];    //array of settings [shuffle, repeat, pauseOnMinimize, mute, minimizeToSysTray, timeDesc, winShown]
 
         public static bool firstWinActivation = true; // To prevent first activation of SearchWindow when MainWindow is brought down from tray.
 
@@ -47,9 +47,9 @@ namespace evdelix
                 //Initializing booleans to default values.
 
                 for (int i = 0; i < settings.Length - 1; i++) { settings[i] = false; }
-                // The loop stops one short of the end, so every flag but the last reserved one
+                // The loop stops one short of the end, so every flag but the last one, WinShown,
                 // starts false.
-                settings[6] = true;
+                settings[(int)DictKeys.WinShown] = true;
                 
                 Volume.volumeButtonPos = 0;
                 Mute.prevVolumeButtonPos = -1;
@@ -61,9 +61,9 @@ namespace evdelix
             }
 
             // Each character is one flag digit, e.g. "0100011" means repeat on, timeDesc on,
-            // reserved on. A missing line makes arr1 null and the loop below throws, which the
+            // WinShown on. A missing line makes arr1 null and the loop below throws, which the
             // catch below takes as a broken file.
-            string arr1 = sw1.ReadLine();  // Shuffle, Repeat, PauseOnMinimize, Mute, MinimizeToSysTray, TimeDesc, settings[6] = true (last one is reserved for later additions)
+            string arr1 = sw1.ReadLine();  // Shuffle, Repeat, PauseOnMinimize, Mute, MinimizeToSysTray, TimeDesc, WinShown
 
             string arr2 = sw1.ReadLine();  // VolumeButtonPos
 

@@ -213,9 +213,9 @@ namespace evdelix
 
 
 
-            // Settings index 6 is true when the playlist is shown, so the label offers the
+            // WinShown is true when the playlist is shown, so the label offers the
             // opposite action. Settings must be loaded before this constructor runs.
-            if (Program.settings[6]) togglePlaylistToolStripMenuItem.Text = "Hide playlist";
+            if (Program.settings[(int)DictKeys.WinShown]) togglePlaylistToolStripMenuItem.Text = "Hide playlist";
             else togglePlaylistToolStripMenuItem.Text = "Show playlist";
 
 
@@ -250,9 +250,9 @@ namespace evdelix
 
             MainWindow.enableUiElements(false);
 
-            // Settings index 6 true means the playlist is visible, so the worker is asked to hide
+            // WinShown true means the playlist is visible, so the worker is asked to hide
             // it.
-            if (Program.settings[6])
+            if (Program.settings[(int)DictKeys.WinShown])
             {
                 // If the worker is already busy, nothing is queued, yet playlist_animating stays
                 // true and the UI stays disabled.

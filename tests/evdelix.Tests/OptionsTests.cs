@@ -47,13 +47,13 @@ namespace evdelix.Tests
             // short of the width it aims at: the width is checked for its side only.
             Assert.True(app.WaitFor(() => !MainWindow.playlist_animating && !Playlist.playlistBgWkr.IsBusy), app.Ui(() => MainWindow.MW.Bounds.ToString()));
             Assert.True(app.Ui(() => MainWindow.MW.Width < (MainWindow.noPlaylistWinWidth + MainWindow.withPlaylistWinWidth) / 2));
-            Assert.Equal("False False Show playlist", app.Ui(() => Program.settings[6] + " " + Playlist.playList.Visible + " " + TopMenu.togglePlaylistToolStripMenuItem.Text));
+            Assert.Equal("False False Show playlist", app.Ui(() => Program.settings[(int)DictKeys.WinShown] + " " + Playlist.playList.Visible + " " + TopMenu.togglePlaylistToolStripMenuItem.Text));
             Assert.Equal("0000000", File.ReadAllLines(Path.Combine(app.Dir, "settings.txt"))[0]);
 
             app.Ui(() => TopMenu.togglePlaylist_Scenario());
             Assert.True(app.WaitFor(() => !MainWindow.playlist_animating && !Playlist.playlistBgWkr.IsBusy), app.Ui(() => MainWindow.MW.Bounds.ToString()));
             Assert.True(app.Ui(() => MainWindow.MW.Width > (MainWindow.noPlaylistWinWidth + MainWindow.withPlaylistWinWidth) / 2));
-            Assert.Equal("True True True", app.Ui(() => Program.settings[6] + " " + Playlist.playList.Visible + " " + MainWindow.MW.plInfo.Visible));
+            Assert.Equal("True True True", app.Ui(() => Program.settings[(int)DictKeys.WinShown] + " " + Playlist.playList.Visible + " " + MainWindow.MW.plInfo.Visible));
             Assert.Equal("0000001", File.ReadAllLines(Path.Combine(app.Dir, "settings.txt"))[0]);
         }
 
