@@ -159,8 +159,7 @@ namespace evdelix {
                     files = MainWindow.MW.ofd.FileNames;
                     // Every selected file shares one folder, so the first path gives the folder to
                     // reopen next time.
-                    FileInfo info = new FileInfo(files[0]);
-                    lastBrowsedFolderPath = info.DirectoryName;
+                    lastBrowsedFolderPath = new FileInfo(files[0]).DirectoryName;
                     MainWindow.MW.ofd.InitialDirectory = lastBrowsedFolderPath;
                     MainWindow.MW.fbd.SelectedPath = lastBrowsedFolderPath;
                     Program.writeSettingsToFile();

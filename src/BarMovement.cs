@@ -1,6 +1,5 @@
 namespace evdelix
 {
-    using System.Drawing;
     using System.Windows.Forms;
 
     /// <summary>
@@ -44,16 +43,14 @@ namespace evdelix
                 barLength = MainWindow.MW.scrollBar.Height;
                 buttonLength = MainWindow.MW.scrollButton.Height;
 
-                Point pointerResPos = MainWindow.MW.scrollButton.Location;
-                mutableButtonCoor = pointerResPos.Y;
+                mutableButtonCoor = MainWindow.MW.scrollButton.Location.Y;
             }
             else if (barName == "volume")
             {
                 barLength = MainWindow.MW.volumeBar.Height;
                 buttonLength = MainWindow.MW.volumeButton.Height;
 
-                Point pointerResPos = MainWindow.MW.volumeButton.Location;
-                mutableButtonCoor = pointerResPos.Y;
+                mutableButtonCoor = MainWindow.MW.volumeButton.Location.Y;
             }
 
             // The grab point's offset inside the button, kept so the button moves with the pointer
@@ -67,16 +64,14 @@ namespace evdelix
             {
                 if (barName == "plscroll")
                 {
-                    Point pointerResPos = MainWindow.MW.scrollButton.Location;
                     // e.Location is relative to the button, so the pointer's movement is added to
                     // the button's current top.
-                    mutableButtonCoor = pointerResPos.Y + (e.Location.Y - mouseImpCoor);
+                    mutableButtonCoor = MainWindow.MW.scrollButton.Location.Y + (e.Location.Y - mouseImpCoor);
                     fixButtonPos();
                 }
                 else if (barName == "volume")
                 {
-                    Point pointerResPos = MainWindow.MW.volumeButton.Location;
-                    mutableButtonCoor = pointerResPos.Y + (e.Location.Y - mouseImpCoor);
+                    mutableButtonCoor = MainWindow.MW.volumeButton.Location.Y + (e.Location.Y - mouseImpCoor);
                     fixButtonPos();
                 }
             }
@@ -86,16 +81,14 @@ namespace evdelix
         {
             if (e.Button == MouseButtons.Left)
             {
-                Point pointerResPos = e.Location;
-                clickImpCoor = pointerResPos.Y;
+                clickImpCoor = e.Location.Y;
 
                 if (barName == "plscroll")
                 {
                     barLength = MainWindow.MW.scrollBar.Height;
                     buttonLength = MainWindow.MW.scrollButton.Height;
 
-                    pointerResPos = MainWindow.MW.scrollButton.Location;
-                    mutableButtonCoor = pointerResPos.Y;
+                    mutableButtonCoor = MainWindow.MW.scrollButton.Location.Y;
                 }
                 else if (barName == "volume")
                 {

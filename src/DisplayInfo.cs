@@ -62,7 +62,7 @@ namespace evdelix
 			MainWindow.MW.Text = Playlist.SONGS[Player.currentlyPlaying].title;
 			MainWindow.MW.systemTray.Text = labelText;
 			MainWindow.MW.songLabel.Hide ();
-			MainWindow.MW.songLabel.Text = labelText.ToString();
+			MainWindow.MW.songLabel.Text = labelText;
 			MainWindow.MW.songLabel.Show ();
 		}
 
@@ -202,9 +202,7 @@ namespace evdelix
 
 		public static void timeWorker_UpdateUI (object sender, ProgressChangedEventArgs e)
 		{
-			int percent = e.ProgressPercentage;
-
-			switch (percent) {
+			switch (e.ProgressPercentage) {
 				case 1:
 					// The hide, set and show sequence repaints the label in one step. The text is the
 					// one reported, as the worker may already be working out the next.

@@ -369,7 +369,7 @@ namespace evdelix
                         else
                         {
                             // Cell 0 holds the song index, the same as in stopAndPlayScenario.
-                            Player.currentlyPlaying = Convert.ToInt16(Playlist.playList.CurrentRow.Cells[0].Value.ToString());
+                            Player.currentlyPlaying = Convert.ToInt16(Playlist.playList.CurrentRow.Cells[0].Value);
 
                             if (!fileExists(Player.currentlyPlaying))
                             {
@@ -595,13 +595,10 @@ namespace evdelix
         /// </summary>
         public static void mainBgWorker_UpdateUI(object sender, ProgressChangedEventArgs e)
         {
-            var info = e.UserState as string;
-            int cc = e.ProgressPercentage;
-
-            switch (info)
+            switch (e.UserState as string)
             {
                 case "multiple":
-                    switch (cc)
+                    switch (e.ProgressPercentage)
                     {
                         case 1:
                             // The status label is updated too only when it is already showing the
@@ -795,7 +792,7 @@ namespace evdelix
 
                     break;
                 case "playlist":
-                    switch (cc)
+                    switch (e.ProgressPercentage)
                     {
                         case 1:
                             Playlist.playList.Height = number3;
@@ -875,7 +872,7 @@ namespace evdelix
 
                     break;
                 case "button":
-                    if (cc == 1)
+                    if (e.ProgressPercentage == 1)
                     {
                         PlayerControlButton.updatePlayerCtrlButton("button + label", arg, 0);
                         PlayerControlButton.updatePlayerCtrlButton("button + label", "add" + Add.addWhat, 1);
@@ -883,7 +880,7 @@ namespace evdelix
 
                     break;
                 case "display":
-                    if (cc == 1)
+                    if (e.ProgressPercentage == 1)
                     {
                         DisplayInfo.updateSongTitle(text);
                         DisplayInfo.resetTimeDisplay();

@@ -45,7 +45,7 @@ namespace evdelix
             int res = -1;
             if (playListRowsCount > Playlist.maxRowsVisible)
             {
-                double x = MainWindow.MW.scrollBar.Height / ((double)playListRowsCount / (double)Playlist.maxRowsVisible);
+                double x = MainWindow.MW.scrollBar.Height / ((double)playListRowsCount / Playlist.maxRowsVisible);
                 // Keeps the button at least as tall as it is wide so it can still be grabbed on
                 // very long lists.
                 if (x < MainWindow.MW.scrollButton.Width)
@@ -262,8 +262,7 @@ namespace evdelix
         /// </summary>
         public static void plScrollBgWorker_UpdateUI(object sender, ProgressChangedEventArgs e)
         {
-            int x;
-            switch (x = e.ProgressPercentage)
+            switch (e.ProgressPercentage)
             {
                 case 1: 
                     updatePlScroll(BarMovement.fixedButtonCoor, BarMovement.mutableButtonCoor);

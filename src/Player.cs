@@ -174,8 +174,7 @@ namespace evdelix
                 {
                     // With no current row, a random song index is picked from 0 to Count-1. It is
                     // passed as a song index and mapped back to its row.
-                    Random START = new Random();
-                    int rnd = START.Next(0, playList.Rows.Count);
+                    int rnd = new Random().Next(0, playList.Rows.Count);
 
                     return new int[] { findRowIndex(rnd), rnd };
                 }

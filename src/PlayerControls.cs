@@ -593,13 +593,11 @@ namespace evdelix
             // if shuffle is activated
             if (Program.settings[0] && shuffleList.Count > 0)
             {
-                List<int> partlyShuffleList = new List<int>();
-
                 // get the index number of the currently played song
                 int cPlayingAlias = shuffleList.IndexOf(Player.currentlyPlaying);
 
                 // copy the list from the position of the currently played item to the last item
-                partlyShuffleList = shuffleList.GetRange(cPlayingAlias + 1, shuffleList.Count - cPlayingAlias - 1);
+                List<int> partlyShuffleList = shuffleList.GetRange(cPlayingAlias + 1, shuffleList.Count - cPlayingAlias - 1);
 
                 // delete all of the items after the currently played item 
                 shuffleList.RemoveRange(cPlayingAlias + 1, shuffleList.Count - cPlayingAlias - 1);

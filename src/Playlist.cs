@@ -850,8 +850,7 @@ rightMargin});
         /// </summary>
         public static void animatePlaylist(string option)
         {
-            bool[] result = { false, false };
-            result = Program.ifWinOnScreen(MainWindow.MW, "before");
+            bool[] result = Program.ifWinOnScreen(MainWindow.MW, "before");
             if (!result[0] || !result[1])
             {
                 Program.centerWin(MainWindow.MW, "xy");
@@ -1232,8 +1231,7 @@ rightMargin});
         }
         public static void playlistBgWkr_UpdateUI(object sender, ProgressChangedEventArgs e)
         {
-            int percentage = e.ProgressPercentage;
-            switch (percentage)
+            switch (e.ProgressPercentage)
             {
                 case 1:
                     playList.FirstDisplayedScrollingRowIndex = fdsr;
@@ -1398,12 +1396,10 @@ rightMargin});
                     return;
                 if (canMove1(playList.CurrentRow.Index, e.KeyCode))
                 {
-                    var queryDown = Keys.Down;
-                    var queryUp = Keys.Up;
                     int switch15 = 2;
-                    if (e.KeyCode == queryDown)
+                    if (e.KeyCode == Keys.Down)
                         switch15 = 1;
-                    if (e.KeyCode == queryUp)
+                    if (e.KeyCode == Keys.Up)
                         switch15 = -1;
                     switch (switch15)
                     {

@@ -104,23 +104,15 @@ namespace evdelix
             StreamWriter sw1 = new StreamWriter(settingsFilePath);
 
             string switches1 = "";
-            string ints3 = "";
-            string ints4 = "";
-            string newLine = "";
 
             // Each bool becomes one digit, 1 or 0, with no separators; readSettingsFromFile
             // depends on this.
             for (int i = 0; i < settings.Length; i++) { switches1 += Convert.ToInt16(settings[i]).ToString(); }
-            
-            ints3 = Volume.volumeButtonPos.ToString();
-            ints4 = Mute.prevVolumeButtonPos.ToString();
-
-            newLine = Add.lastBrowsedFolderPath;
 
             sw1.WriteLine(switches1);
-            sw1.WriteLine(ints3);
-            sw1.WriteLine(ints4);
-            sw1.WriteLine(newLine);
+            sw1.WriteLine(Volume.volumeButtonPos.ToString());
+            sw1.WriteLine(Mute.prevVolumeButtonPos.ToString());
+            sw1.WriteLine(Add.lastBrowsedFolderPath);
 
             sw1.Close();
         }
@@ -160,7 +152,7 @@ namespace evdelix
             // saved in that order. Cell 0 holds an index into SONGS.
             if (Playlist.SONGS.Count > 0)
             {
-                foreach (DataGridViewRow row in Playlist.playList.Rows) { sw1.WriteLine(Playlist.SONGS[(int)Convert.ToInt16(row.Cells[0].Value)].path); }
+                foreach (DataGridViewRow row in Playlist.playList.Rows) { sw1.WriteLine(Playlist.SONGS[Convert.ToInt16(row.Cells[0].Value)].path); }
             }
             else { sw1.Write(""); }
 
@@ -329,7 +321,7 @@ namespace evdelix
             Console.WriteLine("plSongsPaths_count = {0}", plSongsPaths.Count);
             Console.WriteLine("play_pauseButtonTag = {0}", PlayPause.play_pause.Tag.ToString());
 
-            if (Playlist.playList.SortedColumn != null) { Console.WriteLine("sortedByColumn = {0}", Playlist.playList.SortedColumn.Name.ToString()); }
+            if (Playlist.playList.SortedColumn != null) { Console.WriteLine("sortedByColumn = {0}", Playlist.playList.SortedColumn.Name); }
             else { Console.WriteLine("sortedByColumn = null"); }
 
             Console.WriteLine("plSortOrder = {0}", Playlist.playList.SortOrder.ToString());

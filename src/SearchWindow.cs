@@ -152,9 +152,7 @@ namespace evdelix
             {
                 // 63 - 1 - 4 = 58 characters plus " ..." makes 62 characters, one under
                 // maxLetters.
-                string newTitle = title.Substring(0, maxLetters - 1 - 4);
-                newTitle += " ...";
-                return newTitle;
+                return title.Substring(0, maxLetters - 1 - 4) + " ...";
             }
             return title;
         }

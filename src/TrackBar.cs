@@ -77,7 +77,7 @@ namespace evdelix
         {
             // tempX is the button's position at grab time; the drag distance is added to xOffset
             // to keep the looped position consistent.
-            int buttonMutableCoorDif = tbButtonMutableCoor - tempX; xOffset += buttonMutableCoorDif;
+            xOffset += tbButtonMutableCoor - tempX;
 
             // Maps pixels to song position linearly. For example, coor 150 over a 300 px range
             // with length 240000 gives 120000.
@@ -238,7 +238,7 @@ namespace evdelix
 
                     tbButtonMutableCoor = verifyTrackBarButtonPos(tbButtonMutableCoor, false);
 
-                    text = DisplayInfo.getUpdatedTime(((double)(tbButtonMutableCoor * Player.currentSongLength)) / (double)(MainWindow.MW.sliderPanel.Width - MainWindow.MW.sliderButton.Width), DisplayInfo.timeDesc);
+                    text = DisplayInfo.getUpdatedTime((double)(tbButtonMutableCoor * Player.currentSongLength) / (MainWindow.MW.sliderPanel.Width - MainWindow.MW.sliderButton.Width), DisplayInfo.timeDesc);
 
                     onClickWorker.ReportProgress(1);
                 }
@@ -275,7 +275,7 @@ namespace evdelix
 
                     tbButtonMutableCoor = verifyTrackBarButtonPos(tbButtonMutableCoor, false);
 
-                    text = DisplayInfo.getUpdatedTime(((double)(tbButtonMutableCoor * Player.currentSongLength)) / (double)(MainWindow.MW.sliderPanel.Width - MainWindow.MW.sliderButton.Width), DisplayInfo.timeDesc);
+                    text = DisplayInfo.getUpdatedTime((double)(tbButtonMutableCoor * Player.currentSongLength) / (MainWindow.MW.sliderPanel.Width - MainWindow.MW.sliderButton.Width), DisplayInfo.timeDesc);
 
                     onClickWorker.ReportProgress(1);
                 }

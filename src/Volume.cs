@@ -90,17 +90,15 @@ namespace evdelix
 		{
 			// Two percent per pixel above the bottom. For a 50 px travel, Y = 0 gives 100 and Y =
 			// 25 gives 50. The result is 100 at the top only when the travel is exactly 50 px.
-			int volumeValue = (MainWindow.MW.volumePanel.Height - MainWindow.MW.volumeButton.Height
+			return (MainWindow.MW.volumePanel.Height - MainWindow.MW.volumeButton.Height
 				- buttonImpCoor) * 2;
-
-			return volumeValue;
 		}
 
 		public static void setVolume (int volumeButtonPos)
 		{
 			// Linear in position: Y = 0 gives 1.0 and the bottom gives 0.0. For a 50 px travel, Y
 			// = 10 gives 0.8.
-			Player.soundInterface.SoundVolume = 1.0f - (float)volumeButtonPos / (float)(MainWindow.MW.volumePanel.Height - MainWindow.MW.volumeButton.Height);
+			Player.soundInterface.SoundVolume = 1.0f - (float)volumeButtonPos / (MainWindow.MW.volumePanel.Height - MainWindow.MW.volumeButton.Height);
 		}
 
 		private static void updateMuteButton (bool highlightedButton)
@@ -308,15 +306,13 @@ namespace evdelix
 
 		public static void volumeBgWorker_UpdateUI (object sender, ProgressChangedEventArgs e)
 		{		
-			int percent = e.ProgressPercentage;
-
-			switch (percent) {
+			switch (e.ProgressPercentage) {
 				case 1:
 					updateVolumeButton (
 						BarMovement.fixedButtonCoor,
 						BarMovement.mutableButtonCoor);
 					updateVolumeValueLabel (volumeValueLabelPosX, volumeValue);
-					if (Convert.ToBoolean (Program.settings[3]) != bit)
+					if (Program.settings[3] != bit)
 						updateMuteButton (bit);
 					break;
 				case 2:
@@ -347,7 +343,7 @@ namespace evdelix
 						BarMovement.fixedButtonCoor,
 						BarMovement.mutableButtonCoor);
 					updateVolumeValueLabel (volumeValueLabelPosX, volumeValue);
-					if (Convert.ToBoolean (Program.settings[3]) != bit)
+					if (Program.settings[3] != bit)
 						updateMuteButton (bit);
 					// A key step has no mouse-up, so it runs the same mute-state reset and
 					// settings save directly.
