@@ -107,7 +107,7 @@ namespace evdelix {
                         letClearSelection = true;
                     }
                     if (activeBgWkr == "main") {
-                        MainBgWorker.number3 = Playlist.calcNewPlaylistHeight(upperBound);
+                        MainBgWorker.playlistHeight = Playlist.calcNewPlaylistHeight(upperBound);
                         MainBgWorker.mainBgWorker.ReportProgress(1, "playlist");
                     } else if (activeBgWkr == "add") {
                         temp_playlistHeight = Playlist.calcNewPlaylistHeight(upperBound);
@@ -317,14 +317,14 @@ namespace evdelix {
         public static void addBgWkr_DoWork(object sender, DoWorkEventArgs e) {
             arg = e.Argument as string;
             if (arg == "addfiles" || arg == "addfolder") {
-                bool tempTrackerCondition = false;
+                bool playlistWasHidden = false;
                 if (!Program.settings[(int)DictKeys.WinShown]) {
-                    tempTrackerCondition = true;
+                    playlistWasHidden = true;
                 }
 
                 addWhat = arg.Remove(0, 3);
                 MainWindow.MW.Invoke(new Action(bg));
-                if (tempTrackerCondition) {
+                if (playlistWasHidden) {
                     Thread.Sleep(400);
                 }
                 browseForFiles("add");

@@ -37,23 +37,23 @@ namespace evdelix
 
 		public static String getSongTitle ()
 		{
-			StringBuilder SONG_TITLE = new StringBuilder(Playlist.SONGS.ElementAt (Player.currentlyPlaying).title);
+			StringBuilder songTitle = new StringBuilder(Playlist.SONGS.ElementAt (Player.currentlyPlaying).title);
 
 			bool haveToBeShortened = false;
 			// Drops characters from the end until the title fits the slider panel width.
-			while (TextRenderer.MeasureText (SONG_TITLE.ToString(), MainWindow.MW.songLabel.Font).Width > MainWindow.MW.sliderPanel.Width) {
-				SONG_TITLE = SONG_TITLE.Remove (SONG_TITLE.Length - 1, 1);
+			while (TextRenderer.MeasureText (songTitle.ToString(), MainWindow.MW.songLabel.Font).Width > MainWindow.MW.sliderPanel.Width) {
+				songTitle = songTitle.Remove (songTitle.Length - 1, 1);
 				haveToBeShortened = true;
 			}
-			if (haveToBeShortened && SONG_TITLE.Length >= 4) {
+			if (haveToBeShortened && songTitle.Length >= 4) {
 				// Replaces the last four characters with " ...". With fewer than four characters
 				// left, they are shown as they are.
-				SONG_TITLE[SONG_TITLE.Length - 4] = ' ';
-				for (int i = SONG_TITLE.Length - 3; i < SONG_TITLE.Length; i++) {
-					SONG_TITLE[i] = '.';
+				songTitle[songTitle.Length - 4] = ' ';
+				for (int i = songTitle.Length - 3; i < songTitle.Length; i++) {
+					songTitle[i] = '.';
 				}
 			}
-			return SONG_TITLE.ToString();
+			return songTitle.ToString();
 		}
 
 
@@ -75,7 +75,7 @@ namespace evdelix
 		public static String getUpdatedTime (double ms, bool timeDesc)
 		{
 			// Pads single-digit units to two digits: 5 becomes "05".
-			Func<String, String> imp = delegate(String timeUnit) {
+			Func<String, String> padToTwoDigits = delegate(String timeUnit) {
 				if (timeUnit.Length == 1)
 					timeUnit = "0" + timeUnit;
 				return timeUnit;                
@@ -102,7 +102,7 @@ namespace evdelix
 			}
 
 			for (int i = 0; i < timeUnits.Length; i++) {
-				resTimeString += imp (timeUnits[i]) + ":";
+				resTimeString += padToTwoDigits (timeUnits[i]) + ":";
 			}
 
 			// Removes the trailing colon.
@@ -114,7 +114,7 @@ namespace evdelix
 			if (!timeDesc)
 				MainWindow.MW.timeDisplay.Text = frozenTime = "00:00:00";
 			else
-				MainWindow.MW.timeDisplay.Text = frozenTime = MainBgWorker.time;
+				MainWindow.MW.timeDisplay.Text = frozenTime = MainBgWorker.songTotalTime;
 			resetTimeStopWatch.Restart ();
 			MainWindow.MW.timeDisplay.Show ();
 		}

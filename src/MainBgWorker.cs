@@ -23,17 +23,17 @@ namespace evdelix
         /// </summary>
         public static int plScrollButtonHeight = -1;
         public static int fdsr = -1;
-        public static string text = string.Empty;
+        public static string songTitle = string.Empty;
         public static string plInfoText = string.Empty;
         public static int number = -1;
         public static int number2 = -1;
-        public static int number3 = -1;
+        public static int playlistHeight = -1;
         /// <summary>
         /// Records whether a track was already loaded before the switch. Progress case 8 uses it to
         /// choose which arguments to pass to updatePlaybackRow.
         /// </summary>
-        public static bool bit = false;
-        public static string time = string.Empty;
+        public static bool trackWasLoaded = false;
+        public static string songTotalTime = string.Empty;
 
         /// <summary>
         /// Stops playback and clears the playing state. If the app is closing while a track was
@@ -143,10 +143,10 @@ namespace evdelix
 
             if (DisplayInfo.timeDesc)
             {
-                time = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
+                songTotalTime = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
             }
 
-            text = DisplayInfo.getSongTitle();
+            songTitle = DisplayInfo.getSongTitle();
             // Resets the track bar before progress case 8 redraws the controls for the new song.
             TrackBar.resetTrackBarVars("all");
 
@@ -186,7 +186,7 @@ namespace evdelix
                 if (newRowAndSongIndex[0] != -1 && newRowAndSongIndex[1] != -1)
                 {
                     Console.WriteLine("Going to new song allowed!");
-                    bit = Player.track != null;
+                    trackWasLoaded = Player.track != null;
                     number2 = Playlist.findRowIndex(Player.currentlyPlaying);
                     number = newRowAndSongIndex[0];
                     Player.currentlyPlaying = newRowAndSongIndex[1];
@@ -209,10 +209,10 @@ namespace evdelix
 
                     if (DisplayInfo.timeDesc)
                     {
-                        time = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
+                        songTotalTime = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
                     }
 
-                    text = DisplayInfo.getSongTitle();
+                    songTitle = DisplayInfo.getSongTitle();
                     Console.WriteLine(TrackBar.grabbed);
 
                     // If the user is holding the track bar, its first value is kept so the drag is
@@ -388,10 +388,10 @@ namespace evdelix
 
                             if (DisplayInfo.timeDesc)
                             {
-                                time = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
+                                songTotalTime = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
                             }
 
-                            text = DisplayInfo.getSongTitle();
+                            songTitle = DisplayInfo.getSongTitle();
                             mainBgWorker.ReportProgress(1, "display");
                             number = Playlist.findRowIndex(Player.currentlyPlaying);
 
@@ -433,10 +433,10 @@ namespace evdelix
 
                             if (DisplayInfo.timeDesc)
                             {
-                                time = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
+                                songTotalTime = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
                             }
 
-                            text = DisplayInfo.getSongTitle();
+                            songTitle = DisplayInfo.getSongTitle();
                             number = newRowAndSongIndex[0];
 
                             if (Playlist.rowOnCurrentPage(number))
@@ -483,13 +483,13 @@ namespace evdelix
                 }
                 else if (Playlist.playList.Rows.Count == 0 && Player.track == null)
                 {
-                    var fastTrigger = false;
+                    var playlistWasHidden = false;
 
                     // If the playlist panel is hidden, it is shown first. The 400 ms wait gives it
                     // time to appear before the dialog opens.
                     if (!Program.settings[(int)DictKeys.WinShown])
                     {
-                        fastTrigger = true;
+                        playlistWasHidden = true;
                     }
 
                     Add.addWhat = "files";
@@ -498,7 +498,7 @@ namespace evdelix
                     MainWindow.MW.Invoke(
                         new Action(() => { if (!Program.settings[(int)DictKeys.WinShown]) TopMenu.togglePlaylist_Scenario(); }));
 
-                    if (fastTrigger)
+                    if (playlistWasHidden)
                     {
                         Thread.Sleep(400);
                     }
@@ -506,8 +506,8 @@ namespace evdelix
                     if (Add.browseForFiles("main", true))
                     {
                         // Starting from row -1, "next" gives the first song to play.
-                        int[] a = Player.getNewRowAndSongIndex("next", -1);
-                        number = a[0];
+                        int[] newRowAndSongIndex = Player.getNewRowAndSongIndex("next", -1);
+                        number = newRowAndSongIndex[0];
 
                         if (Playlist.rowOnCurrentPage(number))
                         {
@@ -518,14 +518,14 @@ namespace evdelix
                             fdsr = Playlist.calcFdsr("centerCurrentRow", number, Keys.None);
                         }
 
-                        Player.currentlyPlaying = a[1];
+                        Player.currentlyPlaying = newRowAndSongIndex[1];
 
                         if (DisplayInfo.timeDesc)
                         {
-                            time = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
+                            songTotalTime = DisplayInfo.getUpdatedTime(Playlist.SONGS[Player.currentlyPlaying].ms, false);
                         }
 
-                        text = DisplayInfo.getSongTitle();
+                        songTitle = DisplayInfo.getSongTitle();
                         mainBgWorker.ReportProgress(3, "multiple");
                         playBack("start");
                         playbackBgWkrs(true);
@@ -630,7 +630,7 @@ namespace evdelix
                                 number2 = -1;
                             }
 
-                            DisplayInfo.updateSongTitle(text);
+                            DisplayInfo.updateSongTitle(songTitle);
                             DisplayInfo.resetTimeDisplay();
                             PlayerControlButton.updatePlayerCtrlButton("button", "pause", 0);
                             Playlist.updatePlaybackRow(number, "show", true, number);
@@ -644,7 +644,7 @@ namespace evdelix
                                 fdsr = -1;
                             }
 
-                            DisplayInfo.updateSongTitle(text);
+                            DisplayInfo.updateSongTitle(songTitle);
                             DisplayInfo.resetTimeDisplay();
                             Playlist.updatePlaybackRow(number, "show", true, number);
                             PlayerControlButton.updatePlayerCtrlButton(
@@ -755,13 +755,13 @@ namespace evdelix
                                 1);
                             PlayPause.play_pause.Tag = "pause";
 
-                            DisplayInfo.updateSongTitle(text);
+                            DisplayInfo.updateSongTitle(songTitle);
 
                             // number2 is the previous row, whose marker is hidden before the new
                             // row's marker is shown.
                             Playlist.updatePlaybackRow(number2, "hide", false, -1);
 
-                            if (bit)
+                            if (trackWasLoaded)
                             {
                                 if (!TrackBar.grabbed)
                                 {
@@ -795,7 +795,7 @@ namespace evdelix
                     switch (e.ProgressPercentage)
                     {
                         case 1:
-                            Playlist.playList.Height = number3;
+                            Playlist.playList.Height = playlistHeight;
                             Playlist.playList.Refresh();
 
                             break;
@@ -882,7 +882,7 @@ namespace evdelix
                 case "display":
                     if (e.ProgressPercentage == 1)
                     {
-                        DisplayInfo.updateSongTitle(text);
+                        DisplayInfo.updateSongTitle(songTitle);
                         DisplayInfo.resetTimeDisplay();
                     }
 

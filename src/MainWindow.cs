@@ -304,7 +304,7 @@ namespace evdelix
             Playlist.playlistBusy = true;
             Add.upperBound = files.Length + Playlist.playList.Rows.Count;
             Add.upperBound = Add.verifyRowsCount();
-            MainBgWorker.number3 = Playlist.calcNewPlaylistHeight(Add.upperBound);
+            MainBgWorker.playlistHeight = Playlist.calcNewPlaylistHeight(Add.upperBound);
             MainBgWorker.mainBgWorker.ReportProgress(1, "playlist");
             Add.befAddRowsCount = Playlist.playList.Rows.Count;
             Add.updateSongsAndShuffleLists(ref files, ref Add.upperBound);

@@ -594,13 +594,13 @@ namespace evdelix
             if (Program.settings[0] && shuffleList.Count > 0)
             {
                 // get the index number of the currently played song
-                int cPlayingAlias = shuffleList.IndexOf(Player.currentlyPlaying);
+                int currentIndex = shuffleList.IndexOf(Player.currentlyPlaying);
 
                 // copy the list from the position of the currently played item to the last item
-                List<int> partlyShuffleList = shuffleList.GetRange(cPlayingAlias + 1, shuffleList.Count - cPlayingAlias - 1);
+                List<int> partlyShuffleList = shuffleList.GetRange(currentIndex + 1, shuffleList.Count - currentIndex - 1);
 
                 // delete all of the items after the currently played item 
-                shuffleList.RemoveRange(cPlayingAlias + 1, shuffleList.Count - cPlayingAlias - 1);
+                shuffleList.RemoveRange(currentIndex + 1, shuffleList.Count - currentIndex - 1);
 
                 // randomize the list
                 partlyShuffleList = partlyShuffleList.OrderBy(a => Guid.NewGuid()).ToList();

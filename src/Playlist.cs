@@ -52,8 +52,8 @@ namespace evdelix
         public static DataGridViewCellStyle dataGridViewCellStyle181 = new DataGridViewCellStyle();
         public static BackgroundWorker playlistBgWkr = new BackgroundWorker { WorkerReportsProgress = true };
         static object[] args = null;
-        static List<DataGridViewRow> temp_rows = new List<DataGridViewRow>();
-        static List<int> int_List = new List<int>();
+        static List<DataGridViewRow> movedRows = new List<DataGridViewRow>();
+        static List<int> movedRowIndices = new List<int>();
         /// <summary>
         /// The first displayed scrolling row that the worker computes and the UI-thread progress
         /// handler applies.
@@ -64,7 +64,7 @@ namespace evdelix
         /// distance the grabbed row travels when dragging.
         /// </summary>
         static int offset = 0;
-        static int number = -1;
+        static int newCurrentRow = -1;
         static int scrollButtonHeight = -1;
         public static List<Song> SONGS = new List<Song>();
         /// <summary>
@@ -1023,7 +1023,7 @@ rightMargin});
                 // This is the distance of the current row from the last row. At the last row it
                 // gives 0, so Down wraps to the top. At row 0 it gives Count-1, so Up wraps to the
                 // bottom. Progress case 2 selects and scrolls to that row.
-                number = Math.Abs(playList.CurrentRow.Index - (playList.Rows.Count - 1));
+                newCurrentRow = Math.Abs(playList.CurrentRow.Index - (playList.Rows.Count - 1));
                 playlistBgWkr.ReportProgress(2);
             }
             else if ((args[0] as string) == "reorder")
@@ -1036,13 +1036,13 @@ rightMargin});
                 {
                     fixOffset();
                 }
-                number = rowGrabbed + offset;
-                int_List.Clear();
-                int_List.AddRange(mySelectedRows);
-                // Sorted so that temp_rows[j] matches int_List[j], and rows are later removed in
-                // descending order and reinserted in ascending order.
-                int_List.Sort();
-                temp_rows.Clear();
+                newCurrentRow = rowGrabbed + offset;
+                movedRowIndices.Clear();
+                movedRowIndices.AddRange(mySelectedRows);
+                // Sorted so that movedRows[j] matches movedRowIndices[j], and rows are later removed
+                // in descending order and reinserted in ascending order.
+                movedRowIndices.Sort();
+                movedRows.Clear();
                 //offset and rowGrabbed are definite here
                 if (offset == 1)
                 {
@@ -1055,7 +1055,7 @@ rightMargin});
                 //offset and rowGrabbed are definite here
                 for (int i = 0; i < mySelectedRows.Count; i++)
                 {
-                    temp_rows.Add(playList.Rows[int_List[i]]);
+                    movedRows.Add(playList.Rows[movedRowIndices[i]]);
                     // mySelectedRows is shifted in its own order, not sorted, so its
                     // current-row-last entry stays last.
                     mySelectedRows[i] += offset;
@@ -1238,7 +1238,7 @@ rightMargin});
                     playList.CurrentCell = playList.Rows[playList.CurrentRow.Index + offset].Cells[3];
                     break;
                 case 2:
-                    focusOnPlayList(number, number);
+                    focusOnPlayList(newCurrentRow, newCurrentRow);
                     break;
                 case 3:
                     playList.ClearSelection();
@@ -1247,18 +1247,18 @@ rightMargin});
                 case 4:
                     // Rows are removed from the highest index down, so earlier indexes remain
                     // valid.
-                    for (int i = int_List.Count - 1; i >= 0; i--)
-                        playList.Rows.RemoveAt(int_List[i]);
+                    for (int i = movedRowIndices.Count - 1; i >= 0; i--)
+                        playList.Rows.RemoveAt(movedRowIndices[i]);
                     // Rows are reinserted in ascending order at old position plus offset. For
                     // example, moving rows 3 and 4 by +1 inserts the old row 3 at 4 and the old
                     // row 4 at 5.
-                    for (int j = 0; j < int_List.Count; j++)
-                        playList.Rows.Insert(int_List[j] + offset, temp_rows[j]);
+                    for (int j = 0; j < movedRowIndices.Count; j++)
+                        playList.Rows.Insert(movedRowIndices[j] + offset, movedRows[j]);
                     // FirstDisplayedScrollingRowIndex is set only when the list can scroll.
                     if (playList.Rows.Count > maxRowsVisible)
                         playList.FirstDisplayedScrollingRowIndex = fdsr;
-                    playList.CurrentCell = playList.Rows[number].Cells[3];
-                    for (int s = 0; s < int_List.Count; s++)
+                    playList.CurrentCell = playList.Rows[newCurrentRow].Cells[3];
+                    for (int s = 0; s < movedRowIndices.Count; s++)
                         playList.Rows[mySelectedRows[s]].Selected = true;
                     mySelectedRows.Remove(playList.CurrentRow.Index);
                     mySelectedRows.Add(playList.CurrentRow.Index);
@@ -1396,12 +1396,12 @@ rightMargin});
                     return;
                 if (canMove1(playList.CurrentRow.Index, e.KeyCode))
                 {
-                    int switch15 = 2;
+                    int step = 2;
                     if (e.KeyCode == Keys.Down)
-                        switch15 = 1;
+                        step = 1;
                     if (e.KeyCode == Keys.Up)
-                        switch15 = -1;
-                    switch (switch15)
+                        step = -1;
+                    switch (step)
                     {
                         case 1:
                         case -1:
@@ -1409,15 +1409,15 @@ rightMargin});
                                 // Stepping onto an unselected row extends the selection. Stepping
                                 // onto a selected row shrinks it by deselecting the row being
                                 // left.
-                                if (playList.Rows[playList.CurrentRow.Index + switch15].Selected == false)
+                                if (playList.Rows[playList.CurrentRow.Index + step].Selected == false)
                                 {
 
-                                    alterOneRowSelection("add", playList.CurrentRow.Index + switch15);
+                                    alterOneRowSelection("add", playList.CurrentRow.Index + step);
                                 }
                                 else
                                 {
                                     playList.Rows[playList.CurrentRow.Index].Selected = false;
-                                    alterOneRowSelection("remove", playList.CurrentRow.Index + switch15);
+                                    alterOneRowSelection("remove", playList.CurrentRow.Index + step);
                                 }
                                 break;
                             }

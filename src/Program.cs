@@ -34,11 +34,11 @@ namespace evdelix
 
         public static void readSettingsFromFile()       // Reading settingsFilePath file (settings.txt).
         {
-            StreamReader sw1 = null;
+            StreamReader reader = null;
 
             try
             {
-                sw1 = new StreamReader(settingsFilePath);
+                reader = new StreamReader(settingsFilePath);
             }
             catch (FileNotFoundException)
             {
@@ -61,38 +61,38 @@ namespace evdelix
             }
 
             // Each character is one flag digit, e.g. "0100011" means repeat on, timeDesc on,
-            // WinShown on. A missing line makes arr1 null and the loop below throws, which the
+            // WinShown on. A missing line makes switches null and the loop below throws, which the
             // catch below takes as a broken file.
-            string arr1 = sw1.ReadLine();  // Shuffle, Repeat, PauseOnMinimize, Mute, MinimizeToSysTray, TimeDesc, WinShown
+            string switches = reader.ReadLine();  // Shuffle, Repeat, PauseOnMinimize, Mute, MinimizeToSysTray, TimeDesc, WinShown
 
-            string arr2 = sw1.ReadLine();  // VolumeButtonPos
+            string volumePos = reader.ReadLine();  // VolumeButtonPos
 
-            string arr3 = sw1.ReadLine();  // prevVolumeButtonPos
+            string prevVolumePos = reader.ReadLine();  // prevVolumeButtonPos
 
-            string arr4 = sw1.ReadLine();  // lastBrowsedFolderPath
+            string folderPath = reader.ReadLine();  // lastBrowsedFolderPath
 
             try
             {
                 // Only as many flags are set as there are digits. A shorter line leaves the
                 // remaining flags at their current values. A longer line runs past the array.
-                for (int i = 0; i < arr1.Length; i++) { settings[i] = Convert.ToBoolean(char.GetNumericValue(arr1[i])); }
+                for (int i = 0; i < switches.Length; i++) { settings[i] = Convert.ToBoolean(char.GetNumericValue(switches[i])); }
                 // Convert.ToInt16 throws on non-numeric text, and on values outside -32768..32767.
-                Volume.volumeButtonPos = Convert.ToInt16(arr2);
-                Mute.prevVolumeButtonPos = Convert.ToInt16(arr3);
+                Volume.volumeButtonPos = Convert.ToInt16(volumePos);
+                Mute.prevVolumeButtonPos = Convert.ToInt16(prevVolumePos);
             }
             catch (Exception)
             {
                 // An empty or broken file is dropped, and the start goes on as with no file.
-                sw1.Close();
+                reader.Close();
                 File.Delete(settingsFilePath);
                 readSettingsFromFile(); return;
             }
 
             // A saved folder that no longer exists falls back to the Desktop.
-            if (Directory.Exists(arr4)) { Add.lastBrowsedFolderPath = arr4; }
+            if (Directory.Exists(folderPath)) { Add.lastBrowsedFolderPath = folderPath; }
             else { Add.lastBrowsedFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop); }
 
-            sw1.Close();
+            reader.Close();
 
             // Rewrites the file right after reading it, so it always has the current four-line
             // layout.
@@ -101,29 +101,29 @@ namespace evdelix
 
         public static void writeSettingsToFile()    // Writing settings to settingsFilePath file (settings.txt).
         {
-            StreamWriter sw1 = new StreamWriter(settingsFilePath);
+            StreamWriter writer = new StreamWriter(settingsFilePath);
 
-            string switches1 = "";
+            string switches = "";
 
             // Each bool becomes one digit, 1 or 0, with no separators; readSettingsFromFile
             // depends on this.
-            for (int i = 0; i < settings.Length; i++) { switches1 += Convert.ToInt16(settings[i]).ToString(); }
+            for (int i = 0; i < settings.Length; i++) { switches += Convert.ToInt16(settings[i]).ToString(); }
 
-            sw1.WriteLine(switches1);
-            sw1.WriteLine(Volume.volumeButtonPos.ToString());
-            sw1.WriteLine(Mute.prevVolumeButtonPos.ToString());
-            sw1.WriteLine(Add.lastBrowsedFolderPath);
+            writer.WriteLine(switches);
+            writer.WriteLine(Volume.volumeButtonPos.ToString());
+            writer.WriteLine(Mute.prevVolumeButtonPos.ToString());
+            writer.WriteLine(Add.lastBrowsedFolderPath);
 
-            sw1.Close();
+            writer.Close();
         }
 
         public static void readPlaylistFromFile()   // Reading playlistFilePath file (playlist.txt).
         {
-            StreamReader sw1 = null;
+            StreamReader reader = null;
 
             try
             {
-                sw1 = new StreamReader(playlistFilePath);
+                reader = new StreamReader(playlistFilePath);
             }
             catch (FileNotFoundException)
             {
@@ -139,24 +139,24 @@ namespace evdelix
             string oneLine = "";
 
             // Each line is one song path, taken as it stands. Blank lines are kept as entries.
-            while ((oneLine = sw1.ReadLine()) != null) { plSongsPaths.Add(oneLine); }
+            while ((oneLine = reader.ReadLine()) != null) { plSongsPaths.Add(oneLine); }
 
-            sw1.Close();
+            reader.Close();
         }
 
         public static void writePlaylistToFile()   // Writing playlist to playlistFilePath file (playlist.txt).
         {
-            StreamWriter sw1 = new StreamWriter(playlistFilePath);
+            StreamWriter writer = new StreamWriter(playlistFilePath);
 
             // Writes paths in the grid's displayed row order, so a sorted or reordered playlist is
             // saved in that order. Cell 0 holds an index into SONGS.
             if (Playlist.SONGS.Count > 0)
             {
-                foreach (DataGridViewRow row in Playlist.playList.Rows) { sw1.WriteLine(Playlist.SONGS[Convert.ToInt16(row.Cells[0].Value)].path); }
+                foreach (DataGridViewRow row in Playlist.playList.Rows) { writer.WriteLine(Playlist.SONGS[Convert.ToInt16(row.Cells[0].Value)].path); }
             }
-            else { sw1.Write(""); }
+            else { writer.Write(""); }
 
-            sw1.Close();
+            writer.Close();
         }
 
         #region KeyDown related

@@ -23,7 +23,7 @@ namespace evdelix
         public static object[] args = null;
         private static Point mouseLocation;
 
-        private static string text = null;
+        private static string timeText = null;
 
         #region Stopwatch related - Used for looped timeWorker.
         public static Stopwatch stopWatch = new Stopwatch();
@@ -44,14 +44,14 @@ namespace evdelix
         public static int xOffset = 0;          // Used when tbButton is moved by the user manually.
         private static int pixelsMovedOnShuttling = 5;
         public static double lrArrowsXoffset = 0;
-        public static int tempX = 0;
+        public static int grabStartX = 0;
         #endregion
 
         #region TrackBar related methods
         public static void resetTrackBarVars(string howMany = "all")
         {
-            if (howMany == "all") { tbButtonMutableCoor = 0; xOffset = 0; tempX = 0; }
-            else if (howMany == "withoutfirst") { xOffset = 0; tempX = 0; }
+            if (howMany == "all") { tbButtonMutableCoor = 0; xOffset = 0; grabStartX = 0; }
+            else if (howMany == "withoutfirst") { xOffset = 0; grabStartX = 0; }
         }
 
 
@@ -75,9 +75,9 @@ namespace evdelix
 
         public static void mouseUp()
         {
-            // tempX is the button's position at grab time; the drag distance is added to xOffset
-            // to keep the looped position consistent.
-            xOffset += tbButtonMutableCoor - tempX;
+            // grabStartX is the button's position at grab time; the drag distance is added to
+            // xOffset to keep the looped position consistent.
+            xOffset += tbButtonMutableCoor - grabStartX;
 
             // Maps pixels to song position linearly. For example, coor 150 over a 300 px range
             // with length 240000 gives 120000.
@@ -221,7 +221,7 @@ namespace evdelix
                 command = "sleep"; DisplayInfo.command = "sleep";
                 stopWatch.Stop();
                 
-                tbButtonMutableCoor = tempX = MainWindow.MW.sliderButton.Location.X;
+                tbButtonMutableCoor = grabStartX = MainWindow.MW.sliderButton.Location.X;
             
                 mouseLocation = (args[2] as MouseEventArgs).Location;
             }
@@ -238,7 +238,7 @@ namespace evdelix
 
                     tbButtonMutableCoor = verifyTrackBarButtonPos(tbButtonMutableCoor, false);
 
-                    text = DisplayInfo.getUpdatedTime((double)(tbButtonMutableCoor * Player.currentSongLength) / (MainWindow.MW.sliderPanel.Width - MainWindow.MW.sliderButton.Width), DisplayInfo.timeDesc);
+                    timeText = DisplayInfo.getUpdatedTime((double)(tbButtonMutableCoor * Player.currentSongLength) / (MainWindow.MW.sliderPanel.Width - MainWindow.MW.sliderButton.Width), DisplayInfo.timeDesc);
 
                     onClickWorker.ReportProgress(1);
                 }
@@ -252,7 +252,7 @@ namespace evdelix
 
                 stopWatch.Stop();
 
-                tempX = MainWindow.MW.sliderButton.Location.X;
+                grabStartX = MainWindow.MW.sliderButton.Location.X;
 
                 // A click within half a button of either end snaps to that end; otherwise the
                 // click point becomes the button centre.
@@ -275,7 +275,7 @@ namespace evdelix
 
                     tbButtonMutableCoor = verifyTrackBarButtonPos(tbButtonMutableCoor, false);
 
-                    text = DisplayInfo.getUpdatedTime((double)(tbButtonMutableCoor * Player.currentSongLength) / (MainWindow.MW.sliderPanel.Width - MainWindow.MW.sliderButton.Width), DisplayInfo.timeDesc);
+                    timeText = DisplayInfo.getUpdatedTime((double)(tbButtonMutableCoor * Player.currentSongLength) / (MainWindow.MW.sliderPanel.Width - MainWindow.MW.sliderButton.Width), DisplayInfo.timeDesc);
 
                     onClickWorker.ReportProgress(1);
                 }
@@ -310,11 +310,11 @@ namespace evdelix
                         if (tbButtonMutableCoor == 0) { xOffset = 0; stopWatch.Restart(); }
 
                         Player.MoveSongTo(Convert.ToUInt64(tbButtonMutableCoor * Player.currentSongLength / (MainWindow.MW.slider.Width - MainWindow.MW.sliderButton.Width)));
-                        text = DisplayInfo.getUpdatedTime(Player.track.PlayPosition, DisplayInfo.timeDesc);
+                        timeText = DisplayInfo.getUpdatedTime(Player.track.PlayPosition, DisplayInfo.timeDesc);
 
                         // Invoke blocks until the UI thread shows the new time; only then does the
                         // loop resume.
-                        MainWindow.MW.Invoke((Action)(() => { MainWindow.MW.timeDisplay.Text = text; command = "run"; } ));
+                        MainWindow.MW.Invoke((Action)(() => { MainWindow.MW.timeDisplay.Text = timeText; command = "run"; } ));
                     }
                     else
                     {
@@ -325,9 +325,9 @@ namespace evdelix
                         if (tbButtonMutableCoor == 0) { xOffset = 0; stopWatch.Reset(); }
 
                         Player.MoveSongTo(Convert.ToUInt64(tbButtonMutableCoor * Player.currentSongLength / (MainWindow.MW.slider.Width - MainWindow.MW.sliderButton.Width)));
-                        text = DisplayInfo.getUpdatedTime(Player.track.PlayPosition, DisplayInfo.timeDesc);
+                        timeText = DisplayInfo.getUpdatedTime(Player.track.PlayPosition, DisplayInfo.timeDesc);
 
-                        MainWindow.MW.Invoke((Action)(() => { MainWindow.MW.timeDisplay.Text = text; updateTrackBar(tbButtonMutableCoor, tbButtonFixedCoor); } ));
+                        MainWindow.MW.Invoke((Action)(() => { MainWindow.MW.timeDisplay.Text = timeText; updateTrackBar(tbButtonMutableCoor, tbButtonFixedCoor); } ));
                     }
                 }
                 catch { Console.WriteLine("track = null"); if (command == "sleep") command = "run"; }
@@ -338,7 +338,7 @@ namespace evdelix
         {
             switch (e.ProgressPercentage)
             {
-                case 1: updateTrackBar(tbButtonMutableCoor, tbButtonFixedCoor); MainWindow.MW.timeDisplay.Text = text; break;
+                case 1: updateTrackBar(tbButtonMutableCoor, tbButtonFixedCoor); MainWindow.MW.timeDisplay.Text = timeText; break;
 
                 case 2: updateTrackBar(tbButtonMutableCoor, tbButtonFixedCoor); break;
 

@@ -21,11 +21,11 @@ namespace evdelix
 		/// True when the button sits at the bottom of the bar; UpdateUI syncs the mute button to
 		/// this value.
 		/// </summary>
-		private static bool bit = false;
+		private static bool buttonAtBottom = false;
 		/// <summary>
 		/// Position passed in by a caller of calcNewVolumeButtonPos and drawn by progress code 5.
 		/// </summary>
-		private static int number = -1;
+		private static int newButtonPos = -1;
 		public static int volumeButtonPos = -1;
 		public static int volumeValue = -1;
 		public static int volumeValueLabelPosX = -1;
@@ -51,24 +51,25 @@ namespace evdelix
 		}
 
 		/// <summary>
-		/// With an explicit coordinate, it reports progress 5 to move the button there, and bit is
-		/// left unchanged. Otherwise it reads BarMovement.mutableButtonCoor and updates bit.
+		/// With an explicit coordinate, it reports progress 5 to move the button there, and
+		/// buttonAtBottom is left unchanged. Otherwise it reads BarMovement.mutableButtonCoor and
+		/// updates buttonAtBottom.
 		/// </summary>
 		public static int calcNewVolumeButtonPos (int buttonImpCoor = -1)
 		{			
 			int buttonCoor = -1;
 			if (buttonImpCoor != -1) {
 				buttonCoor = buttonImpCoor;
-				number = buttonImpCoor;
+				newButtonPos = buttonImpCoor;
 				// ReportProgress works only while volumeBgWorker is running, so this overload is
 				// meant to be called from DoWork.
 				volumeBgWorker.ReportProgress (5);
 			} else {
 				buttonCoor = BarMovement.mutableButtonCoor;				
 				if (buttonCoor == MainWindow.MW.volumePanel.Height - MainWindow.MW.volumeButton.Height) {
-					bit = true;
+					buttonAtBottom = true;
 				} else if (buttonCoor < MainWindow.MW.volumePanel.Height - MainWindow.MW.volumeButton.Height) {
-					bit = false;
+					buttonAtBottom = false;
 				}
 			}
 			return buttonCoor;
@@ -217,8 +218,8 @@ namespace evdelix
 			args = e.Argument as object[];
 			
 			// No UI access happens here. Codes: 1 = drag update, 2 = muted, 3 = unmuted, 4 =
-			// unmute with nothing to restore, 5 = place button at number, 6 = keyboard or scroll
-			// step.
+			// unmute with nothing to restore, 5 = place button at newButtonPos, 6 = keyboard or
+			// scroll step.
 			if (args[0] as String == "buttonMouseDown") { // -> results from volumeButton_MouseDown(sender, e)
 				BarMovement.buttonMouseDown ("volume", args[1], args[2] as MouseEventArgs);
 			}
@@ -312,8 +313,8 @@ namespace evdelix
 						BarMovement.fixedButtonCoor,
 						BarMovement.mutableButtonCoor);
 					updateVolumeValueLabel (volumeValueLabelPosX, volumeValue);
-					if (Program.settings[3] != bit)
-						updateMuteButton (bit);
+					if (Program.settings[3] != buttonAtBottom)
+						updateMuteButton (buttonAtBottom);
 					break;
 				case 2:
 					updateVolumeValueLabel (volumeValueLabelPosX, volumeValue);
@@ -336,15 +337,15 @@ namespace evdelix
 					break;
 				case 5:
 					updateVolumeButton (
-						BarMovement.fixedButtonCoor, number);
+						BarMovement.fixedButtonCoor, newButtonPos);
 					break;
 				case 6:
 					updateVolumeButton (
 						BarMovement.fixedButtonCoor,
 						BarMovement.mutableButtonCoor);
 					updateVolumeValueLabel (volumeValueLabelPosX, volumeValue);
-					if (Program.settings[3] != bit)
-						updateMuteButton (bit);
+					if (Program.settings[3] != buttonAtBottom)
+						updateMuteButton (buttonAtBottom);
 					// A key step has no mouse-up, so it runs the same mute-state reset and
 					// settings save directly.
 					volumeMouseUpScenario(BarMovement.mutableButtonCoor);
