@@ -42,14 +42,14 @@ namespace evdelix
         public static DataGridViewTextBoxColumn song = new DataGridViewTextBoxColumn();
         public static DataGridViewTextBoxColumn length = new DataGridViewTextBoxColumn();
         public static DataGridViewTextBoxColumn rightMargin = new DataGridViewTextBoxColumn();
-        public static DataGridViewCellStyle dataGridViewCellStyle177 = new DataGridViewCellStyle();
-        public static DataGridViewCellStyle dataGridViewCellStyle182 = new DataGridViewCellStyle();
-        public static DataGridViewCellStyle dataGridViewCellStyle183 = new DataGridViewCellStyle();
-        public static DataGridViewCellStyle dataGridViewCellStyle184 = new DataGridViewCellStyle();
-        public static DataGridViewCellStyle dataGridViewCellStyle178 = new DataGridViewCellStyle();
-        public static DataGridViewCellStyle dataGridViewCellStyle179 = new DataGridViewCellStyle();
-        public static DataGridViewCellStyle dataGridViewCellStyle180 = new DataGridViewCellStyle();
-        public static DataGridViewCellStyle dataGridViewCellStyle181 = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle columnHeadersCellStyle = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle playlistCellStyle = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle rowHeadersCellStyle = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle rowsCellStyle = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle indexCellStyle = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle noCellStyle = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle songCellStyle = new DataGridViewCellStyle();
+        public static DataGridViewCellStyle lengthCellStyle = new DataGridViewCellStyle();
         public static BackgroundWorker playlistBgWkr = new BackgroundWorker { WorkerReportsProgress = true };
         static object[] args = null;
         static List<DataGridViewRow> movedRows = new List<DataGridViewRow>();
@@ -175,60 +175,60 @@ namespace evdelix
         public Playlist()
         {
             // 
-            // dataGridViewCellStyle177
+            // columnHeadersCellStyle
             // 
-            dataGridViewCellStyle177.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
-            dataGridViewCellStyle177.BackColor = System.Drawing.Color.Transparent;
-            dataGridViewCellStyle177.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(238)));
-            dataGridViewCellStyle177.ForeColor = System.Drawing.SystemColors.WindowText;
-            dataGridViewCellStyle177.SelectionBackColor = System.Drawing.SystemColors.Highlight;
-            dataGridViewCellStyle177.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
-            dataGridViewCellStyle177.WrapMode = System.Windows.Forms.DataGridViewTriState.True;
+            columnHeadersCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
+            columnHeadersCellStyle.BackColor = System.Drawing.Color.Transparent;
+            columnHeadersCellStyle.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(238)));
+            columnHeadersCellStyle.ForeColor = System.Drawing.SystemColors.WindowText;
+            columnHeadersCellStyle.SelectionBackColor = System.Drawing.SystemColors.Highlight;
+            columnHeadersCellStyle.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
+            columnHeadersCellStyle.WrapMode = System.Windows.Forms.DataGridViewTriState.True;
             // 
-            // dataGridViewCellStyle178
+            // indexCellStyle
             // 
-            dataGridViewCellStyle178.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
+            indexCellStyle.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
             // 
-            // dataGridViewCellStyle179
+            // noCellStyle
             // 
-            dataGridViewCellStyle179.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleCenter;
-            dataGridViewCellStyle179.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
+            noCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleCenter;
+            noCellStyle.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
             // 
-            // dataGridViewCellStyle180
+            // songCellStyle
             // 
-            dataGridViewCellStyle180.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
+            songCellStyle.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
             // 
-            // dataGridViewCellStyle181
+            // lengthCellStyle
             // 
-            dataGridViewCellStyle181.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight;
-            dataGridViewCellStyle181.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
+            lengthCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight;
+            lengthCellStyle.Font = new Font("Tahoma", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
             // 
-            // dataGridViewCellStyle182
+            // playlistCellStyle
             // 
-            dataGridViewCellStyle182.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
-            dataGridViewCellStyle182.BackColor = System.Drawing.Color.Transparent;
-            dataGridViewCellStyle182.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(238)));
-            dataGridViewCellStyle182.ForeColor = System.Drawing.Color.Black;
-            dataGridViewCellStyle182.SelectionBackColor = System.Drawing.Color.Black;
-            dataGridViewCellStyle182.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
-            dataGridViewCellStyle182.WrapMode = System.Windows.Forms.DataGridViewTriState.False;
+            playlistCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
+            playlistCellStyle.BackColor = System.Drawing.Color.Transparent;
+            playlistCellStyle.Font = new System.Drawing.Font("Tahoma", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(238)));
+            playlistCellStyle.ForeColor = System.Drawing.Color.Black;
+            playlistCellStyle.SelectionBackColor = System.Drawing.Color.Black;
+            playlistCellStyle.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
+            playlistCellStyle.WrapMode = System.Windows.Forms.DataGridViewTriState.False;
             // 
-            // dataGridViewCellStyle183
+            // rowHeadersCellStyle
             // 
-            dataGridViewCellStyle183.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
-            dataGridViewCellStyle183.BackColor = System.Drawing.SystemColors.Control;
-            dataGridViewCellStyle183.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
-            dataGridViewCellStyle183.ForeColor = System.Drawing.SystemColors.WindowText;
-            dataGridViewCellStyle183.SelectionBackColor = System.Drawing.SystemColors.Highlight;
-            dataGridViewCellStyle183.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
-            dataGridViewCellStyle183.WrapMode = System.Windows.Forms.DataGridViewTriState.True;
+            rowHeadersCellStyle.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
+            rowHeadersCellStyle.BackColor = System.Drawing.SystemColors.Control;
+            rowHeadersCellStyle.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Regular, GraphicsUnit.Point, ((byte)(238)));
+            rowHeadersCellStyle.ForeColor = System.Drawing.SystemColors.WindowText;
+            rowHeadersCellStyle.SelectionBackColor = System.Drawing.SystemColors.Highlight;
+            rowHeadersCellStyle.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
+            rowHeadersCellStyle.WrapMode = System.Windows.Forms.DataGridViewTriState.True;
             // 
-            // dataGridViewCellStyle184
+            // rowsCellStyle
             // 
-            dataGridViewCellStyle184.ForeColor = System.Drawing.Color.White;
-            dataGridViewCellStyle184.SelectionBackColor = System.Drawing.Color.Black;
+            rowsCellStyle.ForeColor = System.Drawing.Color.White;
+            rowsCellStyle.SelectionBackColor = System.Drawing.Color.Black;
             ////
-            index.DefaultCellStyle = dataGridViewCellStyle178;
+            index.DefaultCellStyle = indexCellStyle;
             index.HeaderText = "Index";
             index.Name = "index";
             index.ReadOnly = true;
@@ -244,7 +244,7 @@ namespace evdelix
             leftMargin.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             leftMargin.Width = 20;
             ////
-            no.DefaultCellStyle = dataGridViewCellStyle179;
+            no.DefaultCellStyle = noCellStyle;
             no.FillWeight = 59.07619F;
             no.HeaderText = "No.";
             no.MinimumWidth = 35;
@@ -254,7 +254,7 @@ namespace evdelix
             no.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             no.Width = 35;
             ////
-            song.DefaultCellStyle = dataGridViewCellStyle180;
+            song.DefaultCellStyle = songCellStyle;
             song.AutoSizeMode = System.Windows.Forms.DataGridViewAutoSizeColumnMode.Fill;
             song.FillWeight = 3.340077F;
             song.HeaderText = "Song";
@@ -263,7 +263,7 @@ namespace evdelix
             song.ReadOnly = true;
             song.Resizable = System.Windows.Forms.DataGridViewTriState.False;
             ////
-            length.DefaultCellStyle = dataGridViewCellStyle181;
+            length.DefaultCellStyle = lengthCellStyle;
             length.FillWeight = 36.24366F;
             length.HeaderText = "Length";
             length.MinimumWidth = 55;
@@ -286,7 +286,7 @@ namespace evdelix
             this.BackgroundColor = playlistBackColor;
             this.BorderStyle = System.Windows.Forms.BorderStyle.None;
             this.CellBorderStyle = System.Windows.Forms.DataGridViewCellBorderStyle.None;
-            this.ColumnHeadersDefaultCellStyle = dataGridViewCellStyle177;
+            this.ColumnHeadersDefaultCellStyle = columnHeadersCellStyle;
             this.ColumnHeadersHeight = 24;
             this.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.DisableResizing;
             this.ColumnHeadersVisible = false;
@@ -303,7 +303,7 @@ rightMargin});
             // Columns[3] is the song column.
             this.Columns[3].HeaderCell.Style.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleRight;
             this.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.DefaultCellStyle = dataGridViewCellStyle182;
+            this.DefaultCellStyle = playlistCellStyle;
             this.DefaultCellStyle.BackColor = playlistBackColor;
             this.EditMode = System.Windows.Forms.DataGridViewEditMode.EditOnF2;
             this.Enabled = true;
@@ -314,10 +314,10 @@ rightMargin});
             this.Name = "playList";
             this.ReadOnly = true;
             this.RightToLeft = System.Windows.Forms.RightToLeft.No;
-            this.RowHeadersDefaultCellStyle = dataGridViewCellStyle183;
+            this.RowHeadersDefaultCellStyle = rowHeadersCellStyle;
             this.RowHeadersVisible = false;
             this.RowHeadersWidth = 24;
-            this.RowsDefaultCellStyle = dataGridViewCellStyle184;
+            this.RowsDefaultCellStyle = rowsCellStyle;
             this.RowTemplate.DefaultCellStyle.WrapMode = System.Windows.Forms.DataGridViewTriState.False;
             this.RowTemplate.Height = 20;
             this.RowTemplate.ReadOnly = true;
