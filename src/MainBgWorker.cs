@@ -25,7 +25,7 @@ namespace evdelix
         public static int fdsr = -1;
         public static string songTitle = string.Empty;
         public static string plInfoText = string.Empty;
-        public static int number = -1;
+        public static int rowIndex = -1;
         public static int number2 = -1;
         public static int playlistHeight = -1;
         /// <summary>
@@ -54,7 +54,7 @@ namespace evdelix
                 {
                     // Captures the playing row before currentlyPlaying is set to -1 below.
                     // Progress case 6 hides the marker on this row.
-                    number = Playlist.findRowIndex(Player.currentlyPlaying);
+                    rowIndex = Playlist.findRowIndex(Player.currentlyPlaying);
                 }
 
                 TrackBar.resetTrackBarVars("all");
@@ -99,18 +99,18 @@ namespace evdelix
 
         /// <summary>
         /// Restarts playback on the playlist's current row. number2 keeps the old row so its marker
-        /// can be hidden, and number is the new row. If the file is missing, a warning is shown and
-        /// playback is left unchanged.
+        /// can be hidden, and rowIndex is the new row. If the file is missing, a warning is shown
+        /// and playback is left unchanged.
         /// </summary>
         private static void stopAndPlayScenario()
         {
             Console.WriteLine("stopAndPlayScenario");
 
             number2 = Playlist.findRowIndex(Player.currentlyPlaying);
-            number = Playlist.playList.CurrentRow.Index;
+            rowIndex = Playlist.playList.CurrentRow.Index;
 
             // Cell 0 of each row holds the song's index into Playlist.SONGS, not the row position.
-            if (!fileExists(Convert.ToInt16(Playlist.playList.Rows[number].Cells[0].Value)))
+            if (!fileExists(Convert.ToInt16(Playlist.playList.Rows[rowIndex].Cells[0].Value)))
             {
                 MainWindow.MW.syncro.Send(
                     delegate
@@ -121,19 +121,19 @@ namespace evdelix
                 return;
             }
 
-            Player.currentlyPlaying = Convert.ToInt16(Playlist.playList.Rows[number].Cells[0].Value);
+            Player.currentlyPlaying = Convert.ToInt16(Playlist.playList.Rows[rowIndex].Cells[0].Value);
 
             // A scroll target is only computed when the playlist overflows and the row is off the
             // visible page. When calcFdsr is not called, fdsr stays -1.
             if (Playlist.playList.Rows.Count > Playlist.maxRowsVisible)
             {
-                if (Playlist.rowOnCurrentPage(number))
+                if (Playlist.rowOnCurrentPage(rowIndex))
                 {
                     fdsr = -1;
                 }
                 else
                 {
-                    fdsr = Playlist.calcFdsr("centerCurrentRow", number, Keys.None);
+                    fdsr = Playlist.calcFdsr("centerCurrentRow", rowIndex, Keys.None);
                 }
             }
             else
@@ -188,18 +188,18 @@ namespace evdelix
                     Console.WriteLine("Going to new song allowed!");
                     trackWasLoaded = Player.track != null;
                     number2 = Playlist.findRowIndex(Player.currentlyPlaying);
-                    number = newRowAndSongIndex[0];
+                    rowIndex = newRowAndSongIndex[0];
                     Player.currentlyPlaying = newRowAndSongIndex[1];
 
                     if (Playlist.playList.Rows.Count > Playlist.maxRowsVisible)
                     {
-                        if (Playlist.rowOnCurrentPage(number))
+                        if (Playlist.rowOnCurrentPage(rowIndex))
                         {
                             fdsr = -1;
                         }
                         else
                         {
-                            fdsr = Playlist.calcFdsr("centerCurrentRow", number, Keys.None);
+                            fdsr = Playlist.calcFdsr("centerCurrentRow", rowIndex, Keys.None);
                         }
                     }
                     else
@@ -393,17 +393,17 @@ namespace evdelix
 
                             songTitle = DisplayInfo.getSongTitle();
                             mainBgWorker.ReportProgress(1, "display");
-                            number = Playlist.findRowIndex(Player.currentlyPlaying);
+                            rowIndex = Playlist.findRowIndex(Player.currentlyPlaying);
 
                             // number2 carries the scroll target for progress case 1. For that case
                             // fdsr is not used.
-                            if (Playlist.rowOnCurrentPage(number))
+                            if (Playlist.rowOnCurrentPage(rowIndex))
                             {
                                 number2 = -1;
                             }
                             else
                             {
-                                number2 = Playlist.calcFdsr("centerCurrentRow", number, Keys.None);
+                                number2 = Playlist.calcFdsr("centerCurrentRow", rowIndex, Keys.None);
                             }
 
                             mainBgWorker.ReportProgress(1, "multiple");
@@ -437,15 +437,15 @@ namespace evdelix
                             }
 
                             songTitle = DisplayInfo.getSongTitle();
-                            number = newRowAndSongIndex[0];
+                            rowIndex = newRowAndSongIndex[0];
 
-                            if (Playlist.rowOnCurrentPage(number))
+                            if (Playlist.rowOnCurrentPage(rowIndex))
                             {
                                 number2 = -1;
                             }
                             else
                             {
-                                number2 = Playlist.calcFdsr("centerCurrentRow", number, Keys.None);
+                                number2 = Playlist.calcFdsr("centerCurrentRow", rowIndex, Keys.None);
                             }
 
                             mainBgWorker.ReportProgress(2, "multiple");
@@ -459,14 +459,14 @@ namespace evdelix
                         // the selected row instead.
                         if (arg == "play")
                         {
-                            number = Playlist.findRowIndex(Player.currentlyPlaying);
-                            if (Playlist.rowOnCurrentPage(number))
+                            rowIndex = Playlist.findRowIndex(Player.currentlyPlaying);
+                            if (Playlist.rowOnCurrentPage(rowIndex))
                             {
                                 number2 = -1;
                             }
                             else
                             {
-                                number2 = Playlist.calcFdsr("centerCurrentRow", number, Keys.None);
+                                number2 = Playlist.calcFdsr("centerCurrentRow", rowIndex, Keys.None);
                             }
 
                             mainBgWorker.ReportProgress(1, "multiple");
@@ -507,15 +507,15 @@ namespace evdelix
                     {
                         // Starting from row -1, "next" gives the first song to play.
                         int[] newRowAndSongIndex = Player.getNewRowAndSongIndex("next", -1);
-                        number = newRowAndSongIndex[0];
+                        rowIndex = newRowAndSongIndex[0];
 
-                        if (Playlist.rowOnCurrentPage(number))
+                        if (Playlist.rowOnCurrentPage(rowIndex))
                         {
                             fdsr = -1;
                         }
                         else
                         {
-                            fdsr = Playlist.calcFdsr("centerCurrentRow", number, Keys.None);
+                            fdsr = Playlist.calcFdsr("centerCurrentRow", rowIndex, Keys.None);
                         }
 
                         Player.currentlyPlaying = newRowAndSongIndex[1];
@@ -612,7 +612,7 @@ namespace evdelix
                                 1);
                             PlayPause.play_pause.Tag = "pause";
 
-                            Playlist.updatePlaybackRow(number, "show", true, -1);
+                            Playlist.updatePlaybackRow(rowIndex, "show", true, -1);
 
                             if (number2 != -1)
                             {
@@ -633,7 +633,7 @@ namespace evdelix
                             DisplayInfo.updateSongTitle(songTitle);
                             DisplayInfo.resetTimeDisplay();
                             PlayerControlButton.updatePlayerCtrlButton("button", "pause", 0);
-                            Playlist.updatePlaybackRow(number, "show", true, number);
+                            Playlist.updatePlaybackRow(rowIndex, "show", true, rowIndex);
                             PlayPause.play_pause.Tag = "pause";
 
                             break;
@@ -646,7 +646,7 @@ namespace evdelix
 
                             DisplayInfo.updateSongTitle(songTitle);
                             DisplayInfo.resetTimeDisplay();
-                            Playlist.updatePlaybackRow(number, "show", true, number);
+                            Playlist.updatePlaybackRow(rowIndex, "show", true, rowIndex);
                             PlayerControlButton.updatePlayerCtrlButton(
                                 MainWindow.MW.statusBarLabel.Text
                                 == PlayerControlButton.statusBarText[2]
@@ -709,11 +709,11 @@ namespace evdelix
                                 // as the third argument.
                                 if (!TrackBar.grabbed)
                                 {
-                                    Playlist.updatePlaybackRow(number, "hide", true, -1);
+                                    Playlist.updatePlaybackRow(rowIndex, "hide", true, -1);
                                 }
                                 else
                                 {
-                                    Playlist.updatePlaybackRow(number, "hide", false, -1);
+                                    Playlist.updatePlaybackRow(rowIndex, "hide", false, -1);
                                 }
                             }
 
@@ -765,16 +765,16 @@ namespace evdelix
                             {
                                 if (!TrackBar.grabbed)
                                 {
-                                    Playlist.updatePlaybackRow(number, "show", true, -1);
+                                    Playlist.updatePlaybackRow(rowIndex, "show", true, -1);
                                 }
                                 else
                                 {
-                                    Playlist.updatePlaybackRow(number, "show", false, -1);
+                                    Playlist.updatePlaybackRow(rowIndex, "show", false, -1);
                                 }
                             }
                             else
                             {
-                                Playlist.updatePlaybackRow(number, "show", true, number);
+                                Playlist.updatePlaybackRow(rowIndex, "show", true, rowIndex);
                             }
 
                             break;
@@ -814,7 +814,7 @@ namespace evdelix
 
                             break;
                         case 5:
-                            Playlist.focusOnPlayList(number, -1);
+                            Playlist.focusOnPlayList(rowIndex, -1);
 
                             break;
                         case 6:

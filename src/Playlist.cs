@@ -692,16 +692,16 @@ rightMargin});
             if (operation == "prev")
             {
                 if (playList.CurrentRow.Index > 0)
-                    MainBgWorker.number = playList.CurrentRow.Index - 1;
+                    MainBgWorker.rowIndex = playList.CurrentRow.Index - 1;
                 else
-                    MainBgWorker.number = playList.Rows.Count - 1;
+                    MainBgWorker.rowIndex = playList.Rows.Count - 1;
             }
             else if (operation == "next")
             {
                 if (playList.CurrentRow.Index < playList.Rows.Count - 1)
-                    MainBgWorker.number = playList.CurrentRow.Index + 1;
+                    MainBgWorker.rowIndex = playList.CurrentRow.Index + 1;
                 else
-                    MainBgWorker.number = 0;
+                    MainBgWorker.rowIndex = 0;
             }
         }
         public static void updatePlInfo(string text)
