@@ -200,8 +200,7 @@ namespace evdelix {
         internal static string[] verifyFilesBySize(string[] files) {
             var myfileList = new System.Collections.Generic.List<string>(files);
             for (int i = myfileList.Count - 1; i >= 0; i--) {
-                var song = new FileInfo(myfileList[i]);
-                if (song.Length > Bytes_Limit) {
+                if (new FileInfo(myfileList[i]).Length > Bytes_Limit) {
                     myfileList.RemoveAt(i);
                 }
             }
