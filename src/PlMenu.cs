@@ -184,7 +184,7 @@ namespace evdelix {
                   key = Keys.Up;
                   index = Playlist.mySelectedRows.Min();
                }
-               if (Playlist.canMove1(index, key)) {
+               if (Playlist.canMoveFrom(index, key)) {
                   if (key == Keys.Down) {
                      index = Playlist.playList.Rows.Count - 1;
                      // Scrolls so the last page is shown. With 50 rows and 12 visible, the first

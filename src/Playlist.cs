@@ -570,7 +570,7 @@ rightMargin});
         /// <summary>
         /// Only the edge rows are blocked: Up on row 0, and Down on the last row.
         /// </summary>
-        public static bool canMove1(int currentRowIndex, Keys direction)
+        public static bool canMoveFrom(int currentRowIndex, Keys direction)
         {
             if ((direction == Keys.Up && currentRowIndex == 0) || (direction == Keys.Down && currentRowIndex == playList.Rows.Count - 1))
                 return false;
@@ -580,7 +580,7 @@ rightMargin});
         /// The move is allowed only if every selected row stays within 0..Count-1 after shifting by
         /// the drag distance. A zero distance returns false.
         /// </summary>
-        static bool canMove2(int rowGrabbed, int destinationRow)
+        static bool canMoveSelection(int rowGrabbed, int destinationRow)
         {
             if ((destinationRow - rowGrabbed >= 1 && mySelectedRows.Max() + (destinationRow - rowGrabbed) <= playList.Rows.Count - 1) ||
                 (destinationRow - rowGrabbed <= -1 && mySelectedRows.Min() + (destinationRow - rowGrabbed) >= 0))
@@ -792,7 +792,7 @@ rightMargin});
                 {
                     index = mySelectedRows.Min();
                 }
-                if (canMove1(index, e.KeyCode))
+                if (canMoveFrom(index, e.KeyCode))
                 {
                     if (!allRowsFitOnePage())
                     {
@@ -1394,7 +1394,7 @@ rightMargin});
                 // Shift+arrow works only on a contiguous selection.
                 if (!plSelConsistent())
                     return;
-                if (canMove1(playList.CurrentRow.Index, e.KeyCode))
+                if (canMoveFrom(playList.CurrentRow.Index, e.KeyCode))
                 {
                     int step = 2;
                     if (e.KeyCode == Keys.Down)
@@ -1462,12 +1462,12 @@ rightMargin});
             else if (e.KeyData == Keys.Apps)
             {
                 PlMenu.plMenu = new PlMenu(PlMenu.getPlMenuItemsToDisable(playList.CurrentRow.Index));
-                Point cellLoc = playList.PointToScreen(new Point(0, 0));
+                Point playListLoc = playList.PointToScreen(new Point(0, 0));
                 Rectangle cell = playList.GetCellDisplayRectangle(3, playList.CurrentRow.Index, false);
                 Point cellPoint = playList.PointToScreen(new Point(cell.X, cell.Y));
                 // The menu is centred horizontally over the list and vertically on the current
                 // row.
-                PlMenu.plMenu.Show(((cellLoc.X + playList.Width / 2) - (PlMenu.plMenu.Width / 2)), (cellPoint.Y - PlMenu.plMenu.Height / 2));
+                PlMenu.plMenu.Show(((playListLoc.X + playList.Width / 2) - (PlMenu.plMenu.Width / 2)), (cellPoint.Y - PlMenu.plMenu.Height / 2));
             }
         }
         public static void playList_KeyUp(object sender, KeyEventArgs e)
@@ -1586,7 +1586,7 @@ rightMargin});
             // move has finished.
             if (rowGrabbed != -1 && e.RowIndex != rowGrabbed && !playlistBgWkr.IsBusy)
             {
-                if (frontRowOnCurrentPage(rowGrabbed, e.RowIndex) && canMove2(rowGrabbed, e.RowIndex))
+                if (frontRowOnCurrentPage(rowGrabbed, e.RowIndex) && canMoveSelection(rowGrabbed, e.RowIndex))
                 {
                     MainWindow.MW.BeginInvoke(new Action(() =>
                     {
