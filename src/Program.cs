@@ -110,8 +110,8 @@ namespace evdelix
             for (int i = 0; i < settings.Length; i++) { switches += Convert.ToInt16(settings[i]).ToString(); }
 
             writer.WriteLine(switches);
-            writer.WriteLine(Volume.volumeButtonPos.ToString());
-            writer.WriteLine(Mute.prevVolumeButtonPos.ToString());
+            writer.WriteLine(Volume.volumeButtonPos);
+            writer.WriteLine(Mute.prevVolumeButtonPos);
             writer.WriteLine(Add.lastBrowsedFolderPath);
 
             writer.Close();
